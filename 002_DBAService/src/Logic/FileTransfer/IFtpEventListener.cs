@@ -1,0 +1,7 @@
+namespace DBAService.Logic.FileTransfer
+{
+    internal interface IFtpEventListener
+    {
+        void OnFtpComplete(FileTransferSession session);
+    }
+}

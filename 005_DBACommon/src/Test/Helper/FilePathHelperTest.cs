@@ -1,0 +1,18 @@
+using DBACommon.Logic.Helper;
+using NUnit.Framework;
+
+namespace DBACommon.Test.Helper
+{
+    [TestFixture]
+    internal class FilePathHelperTest
+    {
+        public static string SessionIp = "10.10.10.10";
+
+        [Test]
+        public void GetSessionBackupFilesPathTest()
+        {
+            string path = FilePathHelper.GetSessionBackupFilesPath(SessionIp, false);
+            Assert.AreEqual(SessionIp + "\\DBA\\backup", path);
+        }
+    }
+}
