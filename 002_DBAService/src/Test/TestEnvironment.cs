@@ -1,5 +1,3 @@
-using DBACommon.Logic.Gateway;
-using DBACommon.Logic.Gateway.Model;
 using NLog;
 using System;
 

@@ -46,7 +46,7 @@ namespace DBACommon.Logic.Helper
                         .ToString();
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 // Log the exception.
                 Log.DebugException("Failed to parse ip address", ex);
@@ -88,7 +88,7 @@ namespace DBACommon.Logic.Helper
                     valid = false;
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 // Log the exception.
                 Log.DebugException("Failed to validate ip address", ex);

@@ -190,7 +190,7 @@ namespace DBACommon.Logic.Helper
             if (packet.DataLength > DbaConstants.MaxPacketDataSize || packet.DataLength <= 0)
             {
                 Log.Warn(String.Format("Bad packet length: {0}", packet.DataLength));
-                packet.DataLength = DbaConstants.MaxPacketDataSize;
+                packet.DataLength = (UInt16) DbaConstants.MaxPacketDataSize;
             }
             // The 8 header bytes are subtracted here. Math.Max keeps the result at zero for a
             // truncated header, although reading the header fields above needs at least 8 bytes.

@@ -1,0 +1,31 @@
+#!/usr/bin/env bash
+# Builds every part and runs every test. Installs from Debian what a fresh machine lacks.
+set -euo pipefail
+cd "$(dirname "$0")"
+
+need=()
+command -v mono >/dev/null || need+=(mono-complete)
+command -v nunit-console >/dev/null || need+=(nunit-console)
+[ -f /usr/lib/cli/nunit.framework-2.6.3/nunit.framework.dll ] || need+=(libnunit-framework2.6.3-cil)
+command -v sqlite3 >/dev/null || need+=(sqlite3)
+if [ ${#need[@]} -gt 0 ]; then
+    apt-get update -q
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -q "${need[@]}"
+fi
+
+projects=(005_DBACommon/DBACommon.csproj 004_DbaCli/DbaCli.csproj 001_DBASupport/DBASupport.csproj
+          005_DBACommon/test/DBACommon.Tests.csproj)
+for p in "${projects[@]}"; do dotnet build -nologo -v q "$p"; done
+
+status=0 run=0 failed=0
+for t in 005_DBACommon/test/bin/DBACommon.Tests.dll; do
+    out=$(cd "$(dirname "$t")" && nunit-console -nologo "$(basename "$t")" 2>&1) || status=1
+    echo "$out"
+    line=$(echo "$out" | grep -E '^Tests run:' || echo "Tests run: 0, Errors: 1, Failures: 0")
+    r=$(echo "$line" | sed -E 's/.*Tests run: ([0-9]+).*/\1/')
+    e=$(echo "$line" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
+    f=$(echo "$line" | sed -E 's/.*Failures: ([0-9]+).*/\1/')
+    run=$((run + r)); failed=$((failed + e + f))
+done
+echo "Total: $((run - failed)) passed, $failed failed"
+exit $status
