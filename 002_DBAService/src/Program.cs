@@ -20,13 +20,13 @@ namespace DBAService
         }
 
         /// <summary>
-        /// Command-line options are handled only in interactive mode; without arguments, or when
-        /// started by the service control manager, it runs as a service. Unknown options do
+        /// Command-line options are handled when given; without arguments, as when started by the
+        /// service control manager or mono-service, it runs as a service. Unknown options do
         /// nothing.
         /// </summary>
         public static void Main(string[] args)
         {
-            if ((args.Length > 0) && Environment.UserInteractive)
+            if (args.Length > 0)
             {
                 BasicSetup();
 

@@ -1,3 +1,4 @@
+using DBACommon.Logic.Data.Packet;
 using DBACommon.Logic.Helper;
 using DBACommon.Logic.Model;
 using DBACommon.Logic.Packet;
@@ -20,7 +21,7 @@ namespace DBAService.Logic.Data
         public void WriteData(SessionData sessionData, DBADataPacket packet)
         {
             string curFileSavePath = FilePathHelper.GetSessionFilePath(sessionData, true);
-            string filePath = curFileSavePath + (packet.DataType == DataTypeEnum.Cdr ? DbaConstants.CdrDefaultFile
+            string filePath = curFileSavePath + (packet.DataType == (ushort) DataType.Cdr ? DbaConstants.CdrDefaultFile
                 : DbaConstants.TrfDefaultFile);
             FileStream writer = null;
             try

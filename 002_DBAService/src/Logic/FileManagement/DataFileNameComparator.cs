@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DBACommon.Logic.Helper;
 
 namespace DBAService.Logic.FileManagement
 {
@@ -12,8 +13,8 @@ namespace DBAService.Logic.FileManagement
 
         public int Compare(string first, string second)
         {
-            string firstOnlyName = first.Substring(first.LastIndexOf("\\", StringComparison.Ordinal) + 1);
-            string secondOnlyName = second.Substring(second.LastIndexOf("\\", StringComparison.Ordinal) + 1);
+            string firstOnlyName = first.Substring(first.LastIndexOf(DbaConstants.PathDelimiter, StringComparison.Ordinal) + 1);
+            string secondOnlyName = second.Substring(second.LastIndexOf(DbaConstants.PathDelimiter, StringComparison.Ordinal) + 1);
 
             DateTime firstTime = FileMgmtUtils.GetFileDateFromFileName(firstOnlyName);
             DateTime secondTime = FileMgmtUtils.GetFileDateFromFileName(secondOnlyName);

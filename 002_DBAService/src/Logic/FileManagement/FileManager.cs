@@ -208,13 +208,11 @@ namespace DBAService.Logic.FileManagement
             Log.Warn(string.Format("File '{0}' is too old, skipped during merge", originalFile));
             try
             {
-                // Uses DbaConstants.PathDelimiter to find the name but joins with a literal
-                // backslash below.
                 string fileName = originalFile.Substring(originalFile.LastIndexOf(DbaConstants.PathDelimiter, StringComparison.Ordinal) + 1);
                 if (!Directory.Exists(junkDirectoryPath))
                     Directory.CreateDirectory(junkDirectoryPath);
 
-                string finalFile = junkDirectoryPath + @"\" + fileName;
+                string finalFile = junkDirectoryPath + DbaConstants.PathDelimiter + fileName;
                 Log.Info(string.Format("Moving file: {0} -> {1}", originalFile, finalFile));
                 // An existing file with that name is never overwritten; the source then stays in
                 // the restore directory.

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Threading;
+using DBACommon.Logic.Helper;
 
 using NLog;
 
@@ -74,10 +75,10 @@ namespace DBAService.Logic.FileManagement
                 throw new ArgumentException(string.Format("File name is too short: {0}", fileName.Length));
 
             var offset = 0;
-            // Skips the directory part, e.g. "C:\fake\path\05171430.cdr" gives offset 13, the
-            // index after the last backslash.
-            if (fileName.Contains("\\"))
-                offset = fileName.LastIndexOf("\\", StringComparison.Ordinal) + 1;
+            // Skips the directory part, e.g. "/fake/path/05171430.cdr" gives offset 11, the
+            // index after the last path delimiter.
+            if (fileName.Contains(DbaConstants.PathDelimiter))
+                offset = fileName.LastIndexOf(DbaConstants.PathDelimiter, StringComparison.Ordinal) + 1;
 
             Log.Debug(string.Format("Get file date from file name: {0} ({1})", fileName, offset));
 

@@ -38,6 +38,7 @@ namespace DBAService.Logic.Install
                         // Commit runs only when Install succeeded; otherwise Rollback restores the
                         // host.
                         installer.Commit(savedState);
+                        Log.Info("Service is registered successfully");
                     }
                     catch (Exception ex)
                     {
@@ -51,9 +52,6 @@ namespace DBAService.Logic.Install
                 {
                     Log.ErrorException("Failed to register windows service: ", ex);
                 }
-                // Logged even after a failure caught above, so this message alone does not confirm
-                // registration.
-                Log.Info("Service is registered successfully");
             }
             else
             {

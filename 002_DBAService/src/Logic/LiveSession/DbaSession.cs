@@ -97,16 +97,16 @@ namespace DBAService.Logic.LiveSession
 
         private void CreateSessionDataStorage()
         {
-            string fileStorage = FilePathHelper.GetSessionFilePath(SessionData);
+            string fileStorage = FilePathHelper.GetSessionFilePath(SessionData, false);
 
             if (!System.IO.Directory.Exists(fileStorage))
             {
                 Log.Info(string.Format("Creating data storage for session {0}", SessionData.IpAddress));
                 System.IO.Directory.CreateDirectory(fileStorage);
-                System.IO.Directory.CreateDirectory(FilePathHelper.GetSessionTempFilePath(SessionData));
-                System.IO.Directory.CreateDirectory(FilePathHelper.GetRestoredFilesPath(SessionData));
-                System.IO.Directory.CreateDirectory(FilePathHelper.GetSessionCutOverFilePath(SessionData));
-                System.IO.Directory.CreateDirectory(FilePathHelper.GetSessionBackupFilesPath(SessionData));
+                System.IO.Directory.CreateDirectory(FilePathHelper.GetSessionTempFilePath(SessionData, false));
+                System.IO.Directory.CreateDirectory(FilePathHelper.GetRestoredFilesPath(SessionData, false));
+                System.IO.Directory.CreateDirectory(FilePathHelper.GetSessionCutOverFilePath(SessionData, false));
+                System.IO.Directory.CreateDirectory(FilePathHelper.GetSessionBackupFilesPath(SessionData, false));
             }
             else
             {

@@ -95,7 +95,7 @@ namespace DBAService.Logic.Manager
            
             try      
             { 
-                _serviceHost.AddServiceEndpoint(typeof(IDbaService), new System.ServiceModel.NetNamedPipeBinding(), serviceClass); 
+                _serviceHost.AddServiceEndpoint(typeof(IDbaService), new System.ServiceModel.NetNamedPipeBinding { TransferMode = TransferMode.Streamed }, serviceClass); 
                 _serviceHost.Open();
             }
             catch(System.ServiceModel.CommunicationException ex) 

@@ -76,7 +76,7 @@ namespace DBAService.Logic.Manager
                     new DateTimeOffset(DateTime.UtcNow.AddSeconds(DbaConfiguration.Instance.SessionGuardJobRunningPeriodSec)),
                     null, SimpleTriggerImpl.RepeatIndefinitely,
                     TimeSpan.FromSeconds(DbaConfiguration.Instance.SessionGuardJobRunningPeriodSec));
-                DateTimeOffset ft = Scheduler.ScheduleJob(job, trigger);
+                DateTimeOffset ft = Scheduler.ScheduleJob(job, trigger).GetAwaiter().GetResult();
                 Log.Info(String.Format("Scheduled session guard job, next run {0} (UTC)", ft));
             }
         }
@@ -90,7 +90,7 @@ namespace DBAService.Logic.Manager
             {
                 String jobName = DbaConstants.SessionWatcherJobName;
                 Log.Info(String.Format("Deleting scheduler job: {0}", jobName));
-                Scheduler.DeleteJob(new JobKey(jobName));
+                Scheduler.DeleteJob(new JobKey(jobName)).GetAwaiter().GetResult();
             }
         }
 
@@ -182,7 +182,7 @@ namespace DBAService.Logic.Manager
             Log.Info("Stopping Quartz scheduler");
             // Waits for running jobs, so a file management job in progress finishes before the
             // service stops.
-            Scheduler.Shutdown(true); // force wait for all jobs to complete
+            Scheduler.Shutdown(true).GetAwaiter().GetResult(); // force wait for all jobs to complete
         }
 
         /// <summary>
@@ -201,8 +201,8 @@ namespace DBAService.Logic.Manager
             properties["quartz.threadPool.threadCount"] = DbaConfiguration.Instance.SchedulerThreadPoolSize;
             properties["quartz.jobStore.type"] = "Quartz.Simpl.RAMJobStore, Quartz";
             ISchedulerFactory factory = new StdSchedulerFactory(properties);
-            Scheduler = factory.GetScheduler();
-            Scheduler.Start();
+            Scheduler = factory.GetScheduler().GetAwaiter().GetResult();
+            Scheduler.Start().GetAwaiter().GetResult();
 
             // Start class workers as separate thread
             StartClientNotifier();
@@ -465,7 +465,7 @@ namespace DBAService.Logic.Manager
             // This lookup runs without SyncRoot while other threads may change _ftpSessions.
             FileTransferSession ftpSession = FindFtpSession(session.SessionData);
 
-            bool isConnected = session.SessionRuntimeData.Status == SessionState.CONNECTED;
+            bool isConnected = session.SessionRuntimeData.Status == SessionState.Connected;
             if (isConnected)
             {
                 if (ftpSession == null)
@@ -511,7 +511,7 @@ namespace DBAService.Logic.Manager
                                                         null, SimpleTriggerImpl.RepeatIndefinitely,
                                                         TimeSpan.FromSeconds(
                     DbaConfiguration.Instance.FileManagementJobRunningPeriodSec));
-            DateTimeOffset ft = Scheduler.ScheduleJob(job, trigger);
+            DateTimeOffset ft = Scheduler.ScheduleJob(job, trigger).GetAwaiter().GetResult();
             Log.Info(String.Format("Scheduled File management job for session {0}, next run {1} (UTC)",
                     sessionData.IpAddress, ft));
         }
@@ -522,7 +522,7 @@ namespace DBAService.Logic.Manager
             {
                 String jobName = DbaConstants.DefaultMergeJobPrefix + sessionData.IpAddress;
                 Log.Info(string.Format("Deleting scheduler job: {0}", jobName));
-                Scheduler.DeleteJob(new JobKey(jobName));
+                Scheduler.DeleteJob(new JobKey(jobName)).GetAwaiter().GetResult();
             }
         }
 
@@ -551,7 +551,7 @@ namespace DBAService.Logic.Manager
             try
             {
                 Scheduler.TriggerJob(new JobKey(DbaConstants.DefaultMergeJobPrefix
-                        + ftpSession.SessionData.IpAddress));
+                        + ftpSession.SessionData.IpAddress)).GetAwaiter().GetResult();
             }
             catch (SchedulerException e)
             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 using NLog;
 using Quartz;
 using DBAService.Logic.FileManagement;
@@ -34,7 +35,7 @@ namespace DBAService.Logic.Scheduler
         /// Performs the job
         /// </summary>
         /// <param name="context">execution context</param>
-        public void Execute(IJobExecutionContext context)
+        public Task Execute(IJobExecutionContext context)
         {
             // Each run reads the session from the job data, so one job class serves several
             // sessions.
@@ -61,6 +62,7 @@ namespace DBAService.Logic.Scheduler
                 BackupDirectoryCleanup();
                 Log.Info("File management job finished");
             }                          
+            return Task.CompletedTask;
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using DBAService.Logic.Manager;
 using NLog;
 using Quartz;
 using System;
+using System.Threading.Tasks;
 
 namespace DBAService.Logic.Scheduler
 {
@@ -22,7 +23,7 @@ namespace DBAService.Logic.Scheduler
         /// Exceptions are caught here so a failed restart attempt is logged and the trigger keeps
         /// firing on its next period instead of surfacing to Quartz.
         /// </summary>
-        public void Execute(IJobExecutionContext context)
+        public Task Execute(IJobExecutionContext context)
         {
             try
             {
@@ -37,6 +38,7 @@ namespace DBAService.Logic.Scheduler
             {
                 Log.ErrorException("Unknown error in session guard: ", e);
             }
+            return Task.CompletedTask;
         }
 
         #endregion

@@ -1,5 +1,6 @@
 using System;
 using DBACommon.Logic.Configuration;
+using DBACommon.Logic.Helper;
 using DBAService.Logic.FileManagement;
 using NUnit.Framework;
 
@@ -20,7 +21,7 @@ namespace DBAService.Test.FileManagement
             
             // A future-dated cutover name uses 12312359, the last minute of the year.
             Assert.AreEqual(
-                    FakeIp + @"\" + "DBA\\data" + @"\" + "12312359" + ".cdr",
+                    FakeIp + DbaConstants.PathDelimiter + "DBA" + DbaConstants.PathDelimiter + "data" + DbaConstants.PathDelimiter + "12312359" + ".cdr",
                     fileManager.GetCutoverFileNameFutureDate("current.dba.cdr"));
         }
 
@@ -33,7 +34,7 @@ namespace DBAService.Test.FileManagement
             var expected = new DateTime(DateTime.Now.Year, 1, 1, 0, 1, 0);
 
             Assert.AreEqual(
-                    FakeIp + @"\" + "DBA\\data" + @"\" + string.Format("{0:MMddHHmm}", expected) + ".cdr",
+                    FakeIp + DbaConstants.PathDelimiter + "DBA" + DbaConstants.PathDelimiter + "data" + DbaConstants.PathDelimiter + string.Format("{0:MMddHHmm}", expected) + ".cdr",
                     fileManager.GetCutoverFileName("current.dba.cdr"));
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using DBACommon.Logic.Helper;
 using DBAService.Logic.FileManagement;
 using NUnit.Framework;
 
@@ -14,7 +15,7 @@ namespace DBAService.Test.FileManagement
         public void GetFileDateFromFileNameTest()
         {
             var fileName = "05171430.cdr";
-            var pathAndfilename = @"C:\fake\path\"+ fileName;
+            var pathAndfilename = "fake" + DbaConstants.PathDelimiter + "path" + DbaConstants.PathDelimiter + fileName;
             var dateExpected = new DateTime(DateTime.Now.Year, 5, 17, 14, 30, 0);
             
             // A bare name and a full path must give the same date; the year always comes from the

@@ -39,7 +39,7 @@ namespace DBAService.Test.Scheduler
         [SetUp]
         public void SetUp()
         {
-            _filePath = Path.GetTempPath() + "mergetest\\";
+            _filePath = Path.GetTempPath() + "mergetest" + DbaConstants.PathDelimiter;
             if (!Directory.Exists(_filePath))
                 Directory.CreateDirectory(_filePath);
 
@@ -94,8 +94,8 @@ namespace DBAService.Test.Scheduler
                 byteArray[i] = timestamp[i];
             }
 
-            // Stops one byte short, so the last byte of each buffer stays zero.
-            for (int j = timestamp.Length; j < byteArray.Length - 1; j++)
+            // Fills to the last byte: the merge writes records as ASCII text without NUL bytes.
+            for (int j = timestamp.Length; j < byteArray.Length; j++)
             {
                 // Places line breaks at the end of the timestamp and two CR LF pairs at the
                 // quarter mark, e.g. for 1024 bytes at 256..259.
@@ -111,8 +111,8 @@ namespace DBAService.Test.Scheduler
                 }
                 else
                 {
-                    // generate random characters
-                    byteArray[j] = (byte)Rand.Next();
+                    // generate random printable characters
+                    byteArray[j] = (byte)Rand.Next(32, 127);
                     
                     // don't make unwanted new lines
                     if (byteArray[j] == 10 || byteArray[j] == 13)

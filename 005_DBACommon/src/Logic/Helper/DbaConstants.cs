@@ -20,7 +20,7 @@ namespace DBACommon.Logic.Helper
         /// <summary>
         /// Path delimiter in a file system
         /// </summary>
-        public static readonly string PathDelimiter = "\\";
+        public static readonly string PathDelimiter = System.IO.Path.DirectorySeparatorChar.ToString();
 
         /// <summary>
         /// Prefix for a mutex used for a synchronization of access to Live session data

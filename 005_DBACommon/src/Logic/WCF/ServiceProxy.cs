@@ -11,7 +11,7 @@ namespace DBACommon.Logic.WCF
     {
         public static ChannelFactory<IDbaService> GetDbaServiceProxy(string serviceUrl)
         {
-            NetNamedPipeBinding binding = new NetNamedPipeBinding();
+            NetNamedPipeBinding binding = new NetNamedPipeBinding { TransferMode = TransferMode.Streamed };
 
             EndpointAddress remoteAddress = new EndpointAddress(serviceUrl);
             return new ChannelFactory<IDbaService>(binding, remoteAddress);
@@ -19,7 +19,7 @@ namespace DBACommon.Logic.WCF
 
         public static ChannelFactory<INotificationService> GetNotificationProxy(string notificationUrl)
         {
-            NetNamedPipeBinding binding = new NetNamedPipeBinding();
+            NetNamedPipeBinding binding = new NetNamedPipeBinding { TransferMode = TransferMode.Streamed };
 
             EndpointAddress remoteAddress = new EndpointAddress(notificationUrl);
             return new ChannelFactory<INotificationService>(binding, remoteAddress);

@@ -12,7 +12,7 @@ namespace DBACommon.Test.Helper
         public void GetSessionBackupFilesPathTest()
         {
             string path = FilePathHelper.GetSessionBackupFilesPath(SessionIp, false);
-            Assert.AreEqual(SessionIp + "\\DBA\\backup", path);
+            Assert.AreEqual(SessionIp + DbaConstants.PathDelimiter + "DBA" + DbaConstants.PathDelimiter + "backup", path);
         }
     }
 }

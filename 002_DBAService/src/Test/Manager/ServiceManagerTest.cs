@@ -1,0 +1,111 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using DBACommon.Logic.Configuration;
+using DBACommon.Logic.Database;
+using DBACommon.Logic.Helper;
+using DBACommon.Logic.Model;
+using DBACommon.Logic.WCF;
+using DBAService.Logic.Manager;
+using NUnit.Framework;
+
+namespace DBAService.Test.Manager
+{
+    /// <summary>
+    /// Runs the service as Program does in console mode, with one persistent session in dba.db to a
+    /// call server address that takes the CONFIG packet and never answers, so the session stays in
+    /// its handshake for the length of these tests.
+    /// </summary>
+    [TestFixture]
+    internal class ServiceManagerTest
+    {
+        private const string SilentCallServer = "127.0.0.3";
+
+        private UdpClient _silentCallServer;
+
+        [TestFixtureSetUp]
+        public void StartService()
+        {
+            _silentCallServer = new UdpClient(new IPEndPoint(IPAddress.Parse(SilentCallServer), DbaConstants.M1ConfigPort));
+            DaoFactory.GetSessionDao().AddSession(new SessionData(SilentCallServer, "admin", "secret", "dba", "pw", false, 2, true, "site"));
+            ServiceManager.Instance.StartManager();
+        }
+
+        /// <summary>
+        /// One call through a new client, as the manager and the command line make them. Mono's
+        /// named-pipe listener may reset a connection that follows the previous one at once, so
+        /// the calls are spaced as a person's would be.
+        /// </summary>
+        private static T Call<T>(Func<IDbaService, T> call)
+        {
+            System.Threading.Thread.Sleep(500);
+            var factory = ServiceProxy.GetDbaServiceProxy(DbaConfiguration.Instance.ServiceUrl);
+            try
+            {
+                return call(factory.CreateChannel());
+            }
+            finally
+            {
+                factory.Close();
+            }
+        }
+
+        private static bool IsListed(string ipAddress)
+        {
+            return Call(service => service.GetSessionsStatus()).Keys.Any(session => session.IpAddress == ipAddress);
+        }
+
+        [TestFixtureTearDown]
+        public void StopService()
+        {
+            ServiceManager.Instance.StopManager();
+            _silentCallServer.Close();
+        }
+
+        [Test]
+        public void HelpOptionPrintsHelp()
+        {
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                Program.Main(new[] { "--HELP" });
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            StringAssert.Contains("--console     runs service in console mode.", output.ToString());
+        }
+
+        [Test]
+        public void PersistentSessionIsStartedAndListedInStatus()
+        {
+            Assert.IsTrue(IsListed(SilentCallServer));
+        }
+
+        [Test]
+        public void SecondStartForTheSameCallServerIsRefused()
+        {
+            Assert.IsFalse(Call(service => service.StartLiveSession(DaoFactory.GetSessionDao().GetSessionByIp(SilentCallServer))));
+        }
+
+        [Test]
+        public void StartAndStopThroughTheService()
+        {
+            var session = new SessionData("127.0.0.4", "admin", "secret", "dba", "pw", false, 2, false, "");
+            Assert.IsTrue(Call(service => service.StartLiveSession(session)));
+            Assert.IsTrue(Call(service => service.StopLiveSession(session)));
+            // The session ends once its CONFIG packet has timed out.
+            for (int i = 0; i < 20 && IsListed(session.IpAddress); i++)
+            {
+                System.Threading.Thread.Sleep(1000);
+            }
+            Assert.IsFalse(IsListed(session.IpAddress));
+        }
+    }
+}
