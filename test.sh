@@ -14,11 +14,13 @@ if [ ${#need[@]} -gt 0 ]; then
 fi
 
 projects=(005_DBACommon/DBACommon.csproj 002_DBAService/DBAService.csproj 004_DbaCli/DbaCli.csproj
-          001_DBASupport/DBASupport.csproj 005_DBACommon/test/DBACommon.Tests.csproj 002_DBAService/test/DBAService.Tests.csproj)
+          001_DBASupport/DBASupport.csproj 005_DBACommon/test/DBACommon.Tests.csproj 002_DBAService/test/DBAService.Tests.csproj
+          004_DbaCli/test/DbaCli.Tests.csproj)
 for p in "${projects[@]}"; do dotnet build -nologo -v q "$p"; done
 
 status=0 run=0 failed=0
-for t in 005_DBACommon/test/bin/DBACommon.Tests.dll 002_DBAService/test/bin/DBAService.Tests.dll; do
+for t in 005_DBACommon/test/bin/DBACommon.Tests.dll 002_DBAService/test/bin/DBAService.Tests.dll \
+         004_DbaCli/test/bin/DbaCli.Tests.dll; do
     out=$(cd "$(dirname "$t")" && nunit-console -nologo "$(basename "$t")" 2>&1) || status=1
     echo "$out"
     line=$(echo "$out" | grep -E '^Tests run:' || echo "Tests run: 0, Errors: 1, Failures: 0")
