@@ -15,12 +15,12 @@ fi
 
 projects=(005_DBACommon/DBACommon.csproj 002_DBAService/DBAService.csproj 004_DbaCli/DbaCli.csproj
           001_DBASupport/DBASupport.csproj 005_DBACommon/test/DBACommon.Tests.csproj 002_DBAService/test/DBAService.Tests.csproj
-          004_DbaCli/test/DbaCli.Tests.csproj)
+          004_DbaCli/test/DbaCli.Tests.csproj 001_DBASupport/test/DBASupport.Tests.csproj)
 for p in "${projects[@]}"; do dotnet build -nologo -v q "$p"; done
 
 status=0 run=0 failed=0
 for t in 005_DBACommon/test/bin/DBACommon.Tests.dll 002_DBAService/test/bin/DBAService.Tests.dll \
-         004_DbaCli/test/bin/DbaCli.Tests.dll; do
+         004_DbaCli/test/bin/DbaCli.Tests.dll 001_DBASupport/test/bin/DBASupport.Tests.dll; do
     out=$(cd "$(dirname "$t")" && nunit-console -nologo "$(basename "$t")" 2>&1) || status=1
     echo "$out"
     line=$(echo "$out" | grep -E '^Tests run:' || echo "Tests run: 0, Errors: 1, Failures: 0")

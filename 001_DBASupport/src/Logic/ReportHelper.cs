@@ -10,6 +10,12 @@ namespace DBASupport.Logic
     class ReportHelper
     {
         /// <summary>
+        /// The folder above Tools, where the programs, dba.db and log live, with the platform's
+        /// path separator.
+        /// </summary>
+        private static readonly string ParentPath = ".." + Path.DirectorySeparatorChar;
+
+        /// <summary>
         /// Creates a DBA bug report.
         /// </summary>
         /// <returns>String containing the path to the created report</returns>
@@ -25,11 +31,11 @@ namespace DBASupport.Logic
                     archive.AddFile("BugReportTemplate.txt");
 
                     // Add files
-                    archive.AddFile(@"..\dba.db", "files");
+                    archive.AddFile(ParentPath + "dba.db", "files");
 
                     // Add log files
-                    archive.AddDirectory(@"..\log", @"files\log");
-                    var logFiles = Directory.GetFiles(@"..\", "*.log", SearchOption.TopDirectoryOnly);
+                    archive.AddDirectory(ParentPath + "log", @"files\log");
+                    var logFiles = Directory.GetFiles(ParentPath, "*.log", SearchOption.TopDirectoryOnly);
                     foreach (string file in logFiles)
                     {
                         // Without a directory argument the entry keeps the path the file was found
@@ -38,20 +44,20 @@ namespace DBASupport.Logic
                     }
 
                     // Add configuration files
-                    var configFiles = Directory.GetFiles(@"..\", "*exe.config", SearchOption.TopDirectoryOnly);
+                    var configFiles = Directory.GetFiles(ParentPath, "*exe.config", SearchOption.TopDirectoryOnly);
                     foreach (string file in configFiles)
                     {
                         archive.AddFile(file, "files");
                     }
 
                     // Add Tools
-                    archive.AddDirectory(@"..\Tools", @"files\Tools");
+                    archive.AddDirectory(ParentPath + "Tools", @"files\Tools");
 
                     // Add data directories
-                    var dirs = Directory.GetDirectories(@"..\");
+                    var dirs = Directory.GetDirectories(ParentPath);
                     foreach (string dir in dirs)
                     {
-                        string dirName = dir.Substring(dir.LastIndexOf("\\", StringComparison.Ordinal) + 1);
+                        string dirName = dir.Substring(dir.LastIndexOf(Path.DirectorySeparatorChar) + 1);
                         if (IsDataDirectory(dirName))
                         {
                             archive.AddDirectory(dir, @"files\" + dirName);
