@@ -15,8 +15,11 @@ fi
 
 projects=(005_DBACommon/DBACommon.csproj 002_DBAService/DBAService.csproj 004_DbaCli/DbaCli.csproj
           001_DBASupport/DBASupport.csproj 005_DBACommon/test/DBACommon.Tests.csproj 002_DBAService/test/DBAService.Tests.csproj
-          004_DbaCli/test/DbaCli.Tests.csproj 001_DBASupport/test/DBASupport.Tests.csproj)
+          stubs/CallServer/CallServer.csproj 004_DbaCli/test/DbaCli.Tests.csproj 001_DBASupport/test/DBASupport.Tests.csproj)
 for p in "${projects[@]}"; do dotnet build -nologo -v q "$p"; done
+
+# The call server's file servers (vsftpd, sshd on 127.0.0.2) for the live session tests.
+bash stubs/callserver-files.sh
 
 status=0 run=0 failed=0
 for t in 005_DBACommon/test/bin/DBACommon.Tests.dll 002_DBAService/test/bin/DBAService.Tests.dll \

@@ -236,8 +236,7 @@ namespace DBAService.Logic.LiveSession
 
                     try
                     {
-                        _configSocket.ReceiveTimeout = DbaConstants.ConfigAckDefaultTimeoutMs;
-                        _configSocket.ReceiveFrom(tempBuffer, ref recvEndPoint);
+                        ReceiveFrom(_configSocket, tempBuffer, ref recvEndPoint, DbaConstants.ConfigAckDefaultTimeoutMs);
                     }
                     catch (SocketException e)
                     {
@@ -378,6 +377,21 @@ namespace DBAService.Logic.LiveSession
             return packet.Type == 4;
         }
 
+        /// <summary>
+        /// Waits at most timeoutMs for a datagram. Mono restarts a receive that a signal interrupts
+        /// with its whole timeout, so under load ReceiveTimeout alone may never expire; Poll keeps
+        /// to the time and reports it as SocketError.TimedOut.
+        /// </summary>
+        private static void ReceiveFrom(Socket socket, Byte[] buffer, ref EndPoint endPoint, Int32 timeoutMs)
+        {
+            socket.ReceiveTimeout = timeoutMs;
+            if (!socket.Poll(timeoutMs * 1000, SelectMode.SelectRead))
+            {
+                throw new SocketException((Int32) SocketError.TimedOut);
+            }
+            socket.ReceiveFrom(buffer, ref endPoint);
+        }
+
         private static Boolean IsFromCallServer(EndPoint senderEndPoint, IPAddress csAddress)
         {
             var senderIpEndPoint = senderEndPoint as IPEndPoint;
@@ -401,8 +415,7 @@ namespace DBAService.Logic.LiveSession
                 {
                     try
                     {
-                        _dataSocket.ReceiveTimeout = DbaConstants.DataDefaultTimeoutMs;
-                        _dataSocket.ReceiveFrom(_tempDataBuffer, ref recvEndPoint);
+                        ReceiveFrom(_dataSocket, _tempDataBuffer, ref recvEndPoint, DbaConstants.DataDefaultTimeoutMs);
                     }
                     catch (SocketException e)
                     {
@@ -499,8 +512,7 @@ namespace DBAService.Logic.LiveSession
 
                 try
                 {
-                    _configSocket.ReceiveTimeout = DbaConstants.PingAckDefaultTimeoutMs;
-                    _configSocket.ReceiveFrom(tempBuffer, ref recvEndPoint);
+                    ReceiveFrom(_configSocket, tempBuffer, ref recvEndPoint, DbaConstants.PingAckDefaultTimeoutMs);
                 }
                 catch (SocketException e)
                 {

@@ -495,10 +495,9 @@ namespace DBAService.Logic.Scheduler
                         Log.Info(string.Format("Starting {0} backup files cleanup...", searchPattern));
                         // Ordinal name sort; with the timestamp suffix this is oldest first.
                         Array.Sort(filesArray);
-                        // Deletes from index MaxBackupFiles-1 onward, that is the newest files,
-                        // leaving MaxBackupFiles-1 older ones; with limit 5 and 7 files, indexes 4
-                        // to 6 go.
-                        for (int i = DbaConstants.MaxBackupFiles - 1; i < filesArray.Length; i++)
+                        // Deletes the oldest files and keeps the newest MaxBackupFiles; with limit 5
+                        // and 7 files, indexes 0 and 1 go.
+                        for (int i = 0; i < filesArray.Length - DbaConstants.MaxBackupFiles; i++)
                         {
                             try
                             {

@@ -14,25 +14,10 @@ using NUnit.Framework;
 
 namespace DBAService.Test.Manager
 {
-    /// <summary>
-    /// Runs the service as Program does in console mode, with one persistent session in dba.db to a
-    /// call server address that takes the CONFIG packet and never answers, so the session stays in
-    /// its handshake for the length of these tests.
-    /// </summary>
     [TestFixture]
     internal class ServiceManagerTest
     {
-        private const string SilentCallServer = "127.0.0.3";
-
-        private UdpClient _silentCallServer;
-
-        [TestFixtureSetUp]
-        public void StartService()
-        {
-            _silentCallServer = new UdpClient(new IPEndPoint(IPAddress.Parse(SilentCallServer), DbaConstants.M1ConfigPort));
-            DaoFactory.GetSessionDao().AddSession(new SessionData(SilentCallServer, "admin", "secret", "dba", "pw", false, 2, true, "site"));
-            ServiceManager.Instance.StartManager();
-        }
+        private const string PersistentCallServer = ServiceSetUp.PersistentCallServer;
 
         /// <summary>
         /// One call through a new client, as the manager and the command line make them. Mono's
@@ -58,13 +43,6 @@ namespace DBAService.Test.Manager
             return Call(service => service.GetSessionsStatus()).Keys.Any(session => session.IpAddress == ipAddress);
         }
 
-        [TestFixtureTearDown]
-        public void StopService()
-        {
-            ServiceManager.Instance.StopManager();
-            _silentCallServer.Close();
-        }
-
         [Test]
         public void HelpOptionPrintsHelp()
         {
@@ -85,13 +63,13 @@ namespace DBAService.Test.Manager
         [Test]
         public void PersistentSessionIsStartedAndListedInStatus()
         {
-            Assert.IsTrue(IsListed(SilentCallServer));
+            Assert.IsTrue(IsListed(PersistentCallServer));
         }
 
         [Test]
         public void SecondStartForTheSameCallServerIsRefused()
         {
-            Assert.IsFalse(Call(service => service.StartLiveSession(DaoFactory.GetSessionDao().GetSessionByIp(SilentCallServer))));
+            Assert.IsFalse(Call(service => service.StartLiveSession(DaoFactory.GetSessionDao().GetSessionByIp(PersistentCallServer))));
         }
 
         [Test]

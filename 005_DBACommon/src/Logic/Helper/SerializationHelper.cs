@@ -72,9 +72,8 @@ namespace DBACommon.Logic.Helper
                                       StartConvertIndex);
             packetData.AddRange(BitConverter.GetBytes((UInt16) nAddr2));
 
-            // Unlike the other fields, the drive letter is written as two bytes in host order,
-            // while Deserialize reads back only a single byte at offset 6.
-            packetData.AddRange(BitConverter.GetBytes((Int16) packet.DriveLetter));
+            // The drive letter is a single byte at offset 6, as Deserialize reads it back.
+            packetData.Add(packet.DriveLetter);
             packetData.AddRange(packet.UncollectedFile);
             
             UInt16 dataType =
