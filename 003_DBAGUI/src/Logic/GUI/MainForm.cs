@@ -187,7 +187,7 @@ namespace DBAGUI.Logic.GUI
 			SessionInfo selectedSession = this.GetSelectedSession();
 			// Active sessions cannot be deleted. The same rule is enforced through the disabled
 			// button in ChangeStateOfButtons.
-			if (selectedSession != null && selectedSession.Status != SessionState.Active)
+			if (selectedSession != null && selectedSession.Status != SessionState.Connected)
 			{
 				if (MessageBox.Show(Resources.MainForm_Remove_Session_Confirmation, Resources.MainForm_MessageBox_Delete_session_header, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
 				{
@@ -211,7 +211,7 @@ namespace DBAGUI.Logic.GUI
 
 			// Active sessions cannot be edited, matching the button states set in
 			// ChangeStateOfButtons.
-			if (selectedSession != null && selectedSession.Status != SessionState.Active)
+			if (selectedSession != null && selectedSession.Status != SessionState.Connected)
 			{
 				var newSessionForm = new NewSessionForm(selectedSession);
 				newSessionForm.ShowDialog(this);
@@ -354,14 +354,14 @@ namespace DBAGUI.Logic.GUI
 				this.EditSessionToolStripButton.Enabled = false;
 				this.StopSessionToolStripButton.Enabled = false;
 			}
-			else if (selecteSession.Status == SessionState.Active)
+			else if (selecteSession.Status == SessionState.Connected)
 			{
 				this.StartSessionToolStripButton.Enabled = false;
 				this.DeleteSessionToolStripButton.Enabled = false;
 				this.EditSessionToolStripButton.Enabled = false;
 				this.StopSessionToolStripButton.Enabled = true;
 			}
-			else if (selecteSession.Status == SessionState.Inactive)
+			else if (selecteSession.Status == SessionState.Disconnected)
 			{
 				this.StartSessionToolStripButton.Enabled = true;
 				this.DeleteSessionToolStripButton.Enabled = true;

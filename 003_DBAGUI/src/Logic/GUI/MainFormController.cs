@@ -32,7 +32,7 @@ namespace DBAGUI.Logic.GUI
 
                 foreach (SessionInfo session in Sessions)
                 {
-                    if (session.Status == SessionState.Active)
+                    if (session.Status == SessionState.Connected)
                     {
                         result++;
                     }
@@ -279,7 +279,7 @@ namespace DBAGUI.Logic.GUI
             {
                 // The relative endpoint goes under a base address, and NetNamedPipeBinding only
                 // accepts a net.pipe base address, so the configured URL must use that scheme.
-                _serviceHost.AddServiceEndpoint(typeof(INotificationService), new NetNamedPipeBinding(), endpointName);
+                _serviceHost.AddServiceEndpoint(typeof(INotificationService), new NetNamedPipeBinding { TransferMode = TransferMode.Streamed }, endpointName);
                 _serviceHost.Open();
             }
             catch (CommunicationException ce)

@@ -87,11 +87,11 @@ namespace DBAGUI.Test.Model
 			
 			var session1 = new SessionInfo("10.125.254.11", "admin", "admin", "ftp_login", "pass", 
 											true, true, true, true, 
-											SessionState.Active, true, "My site");
+											SessionState.Connected, true, "My site");
 
 			var session2 = new SessionInfo("10.125.254.22", "admin", "admin", "ftp_login", "pass",
 									true, true, true, true,
-									SessionState.Active, true, "Call Server");
+									SessionState.Connected, true, "Call Server");
 
 			var testCases = new List<TestCaseData>();
 
@@ -104,15 +104,15 @@ namespace DBAGUI.Test.Model
 		{
 			var session1 = new SessionInfo("10.125.254.33", "admin", "admin", "ftp_login", "pass",
 										true, true, true, true,
-										SessionState.Active, true, "My site");
+										SessionState.Connected, true, "My site");
 
 			var session2 = new SessionInfo("10.125.254.11", "admin", "admin", "ftp_login", "pass",
 											true, true, true, true,
-											SessionState.Active, true, "Call Server");
+											SessionState.Connected, true, "Call Server");
 
 			var session3 = new SessionInfo("10.125.254.22", "admin", "admin", "ftp_login", "pass",
 									true, true, true, true,
-									SessionState.Active, true, "Call Server");
+									SessionState.Connected, true, "Call Server");
 
 			var testCases = new List<TestCaseData>();
 

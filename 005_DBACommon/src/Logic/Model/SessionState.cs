@@ -6,6 +6,11 @@ namespace DBACommon.Logic.Model
         /// Numeric values may be stored or sent, so keep them fixed.
         /// </summary>
         Connected = 0,
-        Disconnected = 1
+        Disconnected = 1,
+
+        /// <summary>
+        /// A session that the service did not report.
+        /// </summary>
+        Unknown = 2
     }
 }
