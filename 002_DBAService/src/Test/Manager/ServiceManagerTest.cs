@@ -1,12 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.ServiceModel;
 using DBACommon.Logic.Configuration;
 using DBACommon.Logic.Database;
-using DBACommon.Logic.Helper;
 using DBACommon.Logic.Model;
 using DBACommon.Logic.WCF;
 using DBAService.Logic.Manager;

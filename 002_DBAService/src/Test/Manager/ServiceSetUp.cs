@@ -1,10 +1,7 @@
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using DBACommon.Logic.Database;
-using DBACommon.Logic.Helper;
 using DBACommon.Logic.Model;
 using DBAService.Logic.Manager;
 using NUnit.Framework;
