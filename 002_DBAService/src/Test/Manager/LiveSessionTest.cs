@@ -85,7 +85,6 @@ namespace DBAService.Test.Manager
         }
 
         [Test]
-        [Ignore("On a fresh clone the FTP download once timed out waiting for vsftpd's PASV reply; not yet found")]
         public void FtpTransferFetchesAndDeletesTheLeftOverFiles()
         {
             AssertTransferred(new DbaFtpClient(CallServer, "dba", "pw"));
