@@ -8,6 +8,7 @@ command -v mono >/dev/null || need+=(mono-complete)
 command -v nunit-console >/dev/null || need+=(nunit-console)
 [ -f /usr/lib/cli/nunit.framework-2.6.3/nunit.framework.dll ] || need+=(libnunit-framework2.6.3-cil)
 command -v sqlite3 >/dev/null || need+=(sqlite3)
+command -v Xvfb >/dev/null || need+=(xvfb)
 if [ ${#need[@]} -gt 0 ]; then
     apt-get update -q
     DEBIAN_FRONTEND=noninteractive apt-get install -y -q "${need[@]}"
@@ -15,15 +16,22 @@ fi
 
 projects=(005_DBACommon/DBACommon.csproj 002_DBAService/DBAService.csproj 004_DbaCli/DbaCli.csproj
           001_DBASupport/DBASupport.csproj 005_DBACommon/test/DBACommon.Tests.csproj 002_DBAService/test/DBAService.Tests.csproj
-          stubs/CallServer/CallServer.csproj 004_DbaCli/test/DbaCli.Tests.csproj 001_DBASupport/test/DBASupport.Tests.csproj)
+          stubs/CallServer/CallServer.csproj 004_DbaCli/test/DbaCli.Tests.csproj 001_DBASupport/test/DBASupport.Tests.csproj
+          003_DBAGUI/DBAGUI.csproj 003_DBAGUI/test/DBAGUI.Tests.csproj)
 for p in "${projects[@]}"; do dotnet build -nologo -v q "$p"; done
 
 # The call server's file servers (vsftpd, sshd on 127.0.0.2) for the live session tests.
 bash stubs/callserver-files.sh
 
+# A display for the manager's dialog tests.
+Xvfb :97 -screen 0 1024x768x24 >/dev/null 2>&1 &
+xvfb=$!
+trap 'kill $xvfb 2>/dev/null || true' EXIT
+export DISPLAY=:97
+
 status=0 run=0 failed=0
 for t in 005_DBACommon/test/bin/DBACommon.Tests.dll 002_DBAService/test/bin/DBAService.Tests.dll \
-         004_DbaCli/test/bin/DbaCli.Tests.dll 001_DBASupport/test/bin/DBASupport.Tests.dll; do
+         004_DbaCli/test/bin/DbaCli.Tests.dll 001_DBASupport/test/bin/DBASupport.Tests.dll 003_DBAGUI/test/bin/DBAGUI.Tests.dll; do
     out=$(cd "$(dirname "$t")" && nunit-console -nologo "$(basename "$t")" 2>&1) || status=1
     echo "$out"
     line=$(echo "$out" | grep -E '^Tests run:' || echo "Tests run: 0, Errors: 1, Failures: 0")

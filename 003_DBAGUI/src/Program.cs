@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Security.Principal;
 using System.Windows.Forms;
@@ -58,8 +59,13 @@ namespace DBAGUI
             // running. Any process with the same name counts, and a copy with a renamed executable
             // does not.
             var processList = Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName);
+            // Under Mono the other copies are named after the runtime (mono-sgen), and their
+            // command line names the executable.
+            var exeName = Path.GetFileName(Assembly.GetExecutingAssembly().Location);
+            var monoCopies = Process.GetProcessesByName("mono-sgen").Count(process => File.Exists("/proc/" + process.Id + "/cmdline") &&
+                                                                              File.ReadAllText("/proc/" + process.Id + "/cmdline").Contains(exeName));
 
-            if (processList.Length > 1)
+            if (processList.Length + monoCopies > 1)
             {
                 result = true;
             }

@@ -66,8 +66,6 @@ namespace DBAGUI.Logic.GUI
 			NotificationServiceImpl.UiToUpdate = this;
 			this.SessionManager.StartWcfService();
 			this.jobStatusLabel.Visible = false;
-            // The name must be set before UpdateServiceStatus queries the controller.
-            this.serviceController.ServiceName = DbaConstants.DbaServiceName;
             this.UpdateServiceStatus();
         }
 
@@ -361,8 +359,10 @@ namespace DBAGUI.Logic.GUI
 				this.EditSessionToolStripButton.Enabled = false;
 				this.StopSessionToolStripButton.Enabled = true;
 			}
-			else if (selecteSession.Status == SessionState.Disconnected)
+			else
 			{
+				// Disconnected, or Unknown: a session that the service does not run. The click
+				// handlers refuse only a Connected session, so these buttons follow the same rule.
 				this.StartSessionToolStripButton.Enabled = true;
 				this.DeleteSessionToolStripButton.Enabled = true;
 				this.EditSessionToolStripButton.Enabled = true;
@@ -377,7 +377,9 @@ namespace DBAGUI.Logic.GUI
 		private SessionInfo GetSelectedSession()
 		{
 			SessionInfo selectedSession = null;
-			if (this.SessionsDataGridView.SelectedRows.Count > 0)
+			// Mono's grid selects a row while it removes one, after the list has dropped it, so the
+			// index is checked against the list.
+			if (this.SessionsDataGridView.SelectedRows.Count > 0 && this.SessionsDataGridView.SelectedRows[0].Index < this.SessionManager.Sessions.Count)
 			{
 				// The row index is used directly as a position in SessionManager.Sessions. This
 				// holds only while the grid rows stay in list order. Sorting goes through
@@ -506,7 +508,9 @@ namespace DBAGUI.Logic.GUI
             try
             {
                 // Refresh and Status throw when the service named in DbaConstants.DbaServiceName
-                // is not installed or cannot be queried. Any such failure is shown as "???".
+                // is not installed or cannot be queried, and Mono's controller throws on the name
+                // itself. Any such failure is shown as "???".
+                this.serviceController.ServiceName = DbaConstants.DbaServiceName;
                 this.serviceController.Refresh();
                 status = this.serviceController.Status.ToString();
                 Log.Info(string.Format("Updated service status: {0}", status));

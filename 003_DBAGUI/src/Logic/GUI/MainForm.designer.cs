@@ -219,7 +219,7 @@ namespace DBAGUI.Logic.GUI
             // 
             this.versionLabel.AutoSize = false;
             this.versionLabel.Name = "versionLabel";
-            this.versionLabel.Size = new Size(90, 17);
+            this.versionLabel.Size = new Size(120, 17);
             this.versionLabel.Text = "Version";
             this.versionLabel.TextAlign = ContentAlignment.MiddleLeft;
 			// 
