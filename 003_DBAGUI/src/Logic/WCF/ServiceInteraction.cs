@@ -63,7 +63,7 @@ namespace DBAGUI.Logic.WCF
                 
                 result = true;
             }
-            catch (CommunicationException exception)
+            catch (Exception exception) when (exception is CommunicationException || exception is System.IO.IOException)
             {
                 Log.ErrorException("Can't get session status: ", exception);
             }

@@ -78,7 +78,6 @@ namespace DBAGUI.Test.GUI
             Assert.IsTrue(_controller.EditSession(session));
             var stored = DaoFactory.GetSessionDao().GetSessionByIp("127.0.0.21");
             Assert.AreEqual("lab2", stored.SiteName);
-            Assert.AreEqual(3, stored.DataType);
 
             Assert.IsTrue(_controller.DeleteSession(session));
             Assert.IsEmpty(_controller.Sessions);

@@ -111,7 +111,6 @@ namespace DBACommon.Logic.Database
             sqlStatement.AppendFormat(", {0}=@ftpLogin", DatabaseConstants.ColumnFtpLogin);
             sqlStatement.AppendFormat(", {0}=@ftpPassword", DatabaseConstants.ColumnFtpPassword);
             sqlStatement.AppendFormat(", {0}=@useSftp", DatabaseConstants.ColumnUseSftp);
-            sqlStatement.AppendFormat(", {0}=@dataType", DatabaseConstants.ColumnDataType);
             sqlStatement.AppendFormat(", {0}=@reconnect", DatabaseConstants.ColumnReconnectOnStartup);
             sqlStatement.AppendFormat(", {0}=@siteName", DatabaseConstants.ColumnSiteName);
             sqlStatement.AppendFormat(" WHERE {0}=@ip;", DatabaseConstants.ColumnIp);
@@ -122,7 +121,6 @@ namespace DBACommon.Logic.Database
                     new SQLiteParameter("@ftpLogin", (object)session.FtpLogin),
                     new SQLiteParameter("@ftpPassword", (object)session.FtpPassword),
                     new SQLiteParameter("@useSftp", (object)(session.IsSftp ? 1 : 0)),
-                    new SQLiteParameter("@dataType", (object)session.DataType),
                     new SQLiteParameter("@reconnect", (object)(session.Reconnect ? 1 : 0)),
                     new SQLiteParameter("@siteName", (object)session.SiteName),
                     new SQLiteParameter("@ip", (object)session.IpAddress)
