@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.IO.Pipes;
+using System.Reflection;
 using System.Threading.Tasks;
+using DBACommon.Logic.Configuration;
 using DBACommon.Logic.Model;
 using DBAGUI.Logic.GUI;
 using DBAGUI.Logic.Model;
@@ -21,12 +24,25 @@ namespace DBAGUI.Test.WCF
             controller.Sessions.Add(session);
             Task<BackgroundWorkerResult> call;
 
-            // Mono names the pipe of ServiceUrl (net.pipe://localhost/DBAService/DbaService) by its path.
-            using (var pipe = new NamedPipeServerStream("DBAService\\DbaService"))
+            // ServiceUrl points at a pipe of this test's own, away from the service that another
+            // fixture hosts in this process; Mono names a pipe by the address's path.
+            var settings = (IDictionary<string, string>) typeof(DbaConfiguration)
+                .GetProperty("Settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(DbaConfiguration.Instance);
+            var serviceUrl = settings["ServiceUrl"];
+            settings["ServiceUrl"] = "net.pipe://localhost/DBAGUI.Tests/DroppedPipe";
+            try
             {
-                call = Task.Run(() => controller.UpdateStatusOfSessions());
-                pipe.WaitForConnection();
-                pipe.ReadByte(); // the unread rest of the request turns the close into a reset
+                using (var pipe = new NamedPipeServerStream("DBAGUI.Tests\\DroppedPipe"))
+                {
+                    call = Task.Run(() => controller.UpdateStatusOfSessions());
+                    pipe.WaitForConnection();
+                    pipe.ReadByte(); // the unread rest of the request turns the close into a reset
+                }
+                call.Wait();
+            }
+            finally
+            {
+                settings["ServiceUrl"] = serviceUrl;
             }
 
             Assert.IsFalse(call.Result.Success);
