@@ -51,11 +51,15 @@ namespace DBAService.Test.Manager
         }
 
         /// <summary>
-        /// Lays the call server's left-over files out again, dated now, with the two files that the
-        /// clients leave alone.
+        /// Lays the call server's folder out on its own: one left-over pair dated now, with the two files
+        /// that the clients leave alone.
         /// </summary>
         private static string SeedRemoteFiles()
         {
+            foreach (string file in Directory.GetFiles(RemoteDataPath))
+            {
+                File.Delete(file);
+            }
             string stamp = DateTime.Now.ToString("MMddHHmm");
             File.WriteAllText(Path.Combine(RemoteDataPath, stamp + ".cdr"), "restored cdr\n");
             File.WriteAllText(Path.Combine(RemoteDataPath, stamp + ".trf"), "restored trf\n");
