@@ -118,6 +118,11 @@ namespace EnterpriseDT.Net.Ftp
             {
                 return action();
             }
+            catch (FtpException e) when (e.InnerException is System.Threading.ThreadInterruptedException)
+            {
+                // An interrupted wait reaches the caller as the interrupt itself.
+                throw e.InnerException;
+            }
             catch (FtpException e)
             {
                 throw new FTPException(e.Message, e);

@@ -133,9 +133,10 @@ namespace DBAService.Logic.FileTransfer
                     }  
                     catch (ThreadInterruptedException e)
                     {
-                        // After an interrupt the code falls through, so the remote file is still
-                        // deleted and counted.
+                        // An interrupt ends the transfer, so the remote file of an unfinished
+                        // download is kept.
                         Log.ErrorException("File transfer is stopped due to interrupt", e);
+                        throw;
                     }
                     catch (Exception e)
                     {
@@ -166,6 +167,7 @@ namespace DBAService.Logic.FileTransfer
                     catch (ThreadInterruptedException e)
                     {
                         Log.ErrorException("File transfer is stopped due to interrupt", e);
+                        throw;
                     }
                     catch (Exception e)
                     {

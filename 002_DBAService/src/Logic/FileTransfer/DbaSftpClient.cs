@@ -118,6 +118,7 @@ namespace DBAService.Logic.FileTransfer
                     catch (ThreadInterruptedException e)
                     {
                         Log.ErrorException("File transfer is stopped due to interrupt", e);
+                        throw;
                     }
                     catch (Exception e)
                     {
@@ -148,6 +149,7 @@ namespace DBAService.Logic.FileTransfer
                     catch (ThreadInterruptedException e)
                     {
                         Log.ErrorException("File transfer is stopped due to interrupt", e);
+                        throw;
                     }
                     catch (Exception e)
                     {

@@ -8,8 +8,8 @@ using System.ServiceProcess;
 namespace DBAService.Logic.Install
 {
     /// <summary>
-    /// Runs as LocalSystem with delayed automatic start, after the Network Connections service,
-    /// since sessions need the network at startup.
+    /// Runs as LocalSystem with delayed automatic start, after the Network Connections service
+    /// (service name Netman), since sessions need the network at startup.
     /// </summary>
     [RunInstaller(true)]
     public class DbaInstaller : Installer
@@ -25,7 +25,7 @@ namespace DBAService.Logic.Install
             serviceInstaller.Description = DbaConstants.DbaServiceDescription;
             serviceInstaller.DisplayName = DbaConstants.DbaServiceName;
             serviceInstaller.ServiceName = DbaConstants.DbaServiceName;
-            var controller = new string[1] {"Network Connections"};
+            var controller = new string[1] {"Netman"};
             serviceInstaller.ServicesDependedOn = controller;
             serviceInstaller.DelayedAutoStart = true;
 

@@ -125,6 +125,7 @@ namespace DBAService.Logic.Install
             {
                 result = false;
             }
+            sc.Close();
             return result;
         }
     }

@@ -100,10 +100,11 @@ namespace DBAService.Logic.Manager
             }
             catch(System.ServiceModel.CommunicationException ex) 
             {
-                // A failed open is logged and the host aborted, but StartManager still returns
-                // normally.
+                // A failed open is logged, the host aborted and the error passed on, so the start
+                // fails.
                 Log.FatalException("Failed to start WCF service: ", ex);
                 _serviceHost.Abort();
+                throw;
             }
         }
 

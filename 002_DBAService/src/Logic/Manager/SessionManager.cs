@@ -335,10 +335,18 @@ namespace DBAService.Logic.Manager
 
                 // Create session and start it
                 session = new DbaSession(sessionData);
-                // If the data port lease throws, the config port already taken stays marked as
-                // used and the session is not added.
+                // If the data port lease throws, the config port already taken is freed and the
+                // session is not added.
                 session.ConfigPort = GetConfigPort();
-                session.DataPort = GetDataPort();
+                try
+                {
+                    session.DataPort = GetDataPort();
+                }
+                catch (DbaException)
+                {
+                    FreeConfigPort(session.ConfigPort);
+                    throw;
+                }
                 session.SessionEventListener = this;
                 session.FileLockMutex = FileLockHelper.CreateMutexForSession(sessionData.IpAddress);
                 _sessions.Add(session);
@@ -346,10 +354,24 @@ namespace DBAService.Logic.Manager
 
             // File cutover, thread start and job scheduling run outside the lock so slow I/O does
             // not block other session operations.
-            new FileManager(sessionData.IpAddress).FilesCutoverOnSessionStart();
+            try
+            {
+                new FileManager(sessionData.IpAddress).FilesCutoverOnSessionStart();
 
-            // Start session thread
-            session.StartSession();
+                // Start session thread
+                session.StartSession();
+            }
+            catch (Exception)
+            {
+                // No session thread runs to release them through OnSessionEnd.
+                lock (SyncRoot)
+                {
+                    FreeConfigPort(session.ConfigPort);
+                    FreeDataPort(session.DataPort);
+                    _sessions.Remove(session);
+                }
+                throw;
+            }
 
             // Schedule quartz job for CDR merge
             CreateSchedulerJob(sessionData);
@@ -462,23 +484,25 @@ namespace DBAService.Logic.Manager
         /// </summary>
         public void OnConnectionStateChange(DbaSession session)
         {
-            // This lookup runs without SyncRoot while other threads may change _ftpSessions.
-            FileTransferSession ftpSession = FindFtpSession(session.SessionData);
+            FileTransferSession ftpSession;
 
             bool isConnected = session.SessionRuntimeData.Status == SessionState.Connected;
             if (isConnected)
             {
-                if (ftpSession == null)
+                // Looked up and added under one lock, so other threads' changes to _ftpSessions
+                // neither break the lookup nor let a second session for this server in.
+                lock (SyncRoot)
                 {
-                    Log.Debug("Creating file transfer session...");
-                    
-                    // Create ftp session
-                    ftpSession = new FileTransferSession(session.SessionData);
-                    lock (SyncRoot)
+                    ftpSession = FindFtpSession(session.SessionData);
+                    if (ftpSession == null)
                     {
+                        Log.Debug("Creating file transfer session...");
+
+                        // Create ftp session
+                        ftpSession = new FileTransferSession(session.SessionData);
                         _ftpSessions.Add(ftpSession);
+                        Log.Debug("Session was created successfully.");
                     }
-                    Log.Debug("Session was created successfully.");
                 }
                 ftpSession.FtpEventListener = this;
                 ftpSession.StartFileTransfer();

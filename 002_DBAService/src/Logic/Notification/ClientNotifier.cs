@@ -65,17 +65,17 @@ namespace DBAService.Logic.Notification
             // Background thread, so it does not keep the process alive at shutdown.
             thread.IsBackground = true;
             thread.Name = "ClientNotifier";
+            // Set before the thread starts, so a stop that follows at once is not overwritten.
+            IsRunning = true;
             thread.Start();
         }
 
         /// <summary>
-        /// Main notifier thread sets IsRunning.
+        /// Main notifier thread runs while IsRunning.
         /// Notification is sent if the event is triggered.
         /// </summary>
         public void Run()
         {
-            IsRunning = true;
-
             try
             {
                 while (IsRunning)
@@ -119,7 +119,7 @@ namespace DBAService.Logic.Notification
             }
             finally
             {
-                // A faulted factory is not closed, because Close on a faulted object throws.
+                // A faulted factory is aborted, because Close on a faulted object throws.
                 if (factory != null && factory.State != CommunicationState.Faulted)
                 {
                     try
@@ -130,6 +130,10 @@ namespace DBAService.Logic.Notification
                     {
                         Log.Debug("Error in proxy close: " + e.Message);
                     }
+                }
+                else if (factory != null)
+                {
+                    factory.Abort();
                 }
             }
         }

@@ -420,7 +420,7 @@ namespace DBAService.Logic.Scheduler
                     // records.
                     if (string.IsNullOrEmpty(str))
                     {
-                        if (string.IsNullOrEmpty(builder))
+                        if (string.IsNullOrWhiteSpace(builder))
                             continue;
 
                         result.Add(builder);

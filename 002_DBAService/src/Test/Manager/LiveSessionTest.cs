@@ -6,6 +6,8 @@ using DBACommon.Logic.Helper;
 using DBACommon.Logic.Model;
 using DBAService.Logic.FileTransfer;
 using DBAService.Logic.Manager;
+using NLog;
+using NLog.Targets;
 using NUnit.Framework;
 
 namespace DBAService.Test.Manager
@@ -100,6 +102,38 @@ namespace DBAService.Test.Manager
             AssertTransferred(new DbaSftpClient(CallServer, "dba", "pw"));
         }
     
+        /// <summary>
+        /// The transfer thread is interrupted as a download starts, as FileTransferSession does when
+        /// a transfer takes too long: the transfer ends and the remote files stay for the next one.
+        /// </summary>
+        [Test]
+        public void InterruptedTransferKeepsTheRemoteFiles()
+        {
+            var interrupt = new MethodCallTarget("interrupt", (info, args) =>
+            {
+                if (info.FormattedMessage.StartsWith("Getting remote file"))
+                    System.Threading.Thread.CurrentThread.Interrupt();
+            });
+            LogManager.Configuration.AddRuleForAllLevels(interrupt);
+            LogManager.ReconfigExistingLoggers();
+            try
+            {
+                foreach (IDbaFtpClient client in new IDbaFtpClient[] { new DbaFtpClient(CallServer, "dba", "pw"), new DbaSftpClient(CallServer, "dba", "pw") })
+                {
+                    SeedRemoteFiles();
+                    client.OpenConnection();
+                    Assert.Throws<System.Threading.ThreadInterruptedException>(() => client.GetCdrAndTrfFiles());
+                    client.CloseConnection();
+                    Assert.AreEqual(4, Directory.GetFiles(RemoteDataPath).Length);
+                }
+            }
+            finally
+            {
+                LogManager.Configuration.RemoveTarget("interrupt");
+                LogManager.ReconfigExistingLoggers();
+            }
+        }
+
         [Test]
         public void LiveDataReachesTheCurrentFilesAndStopSavesTheRuntimeValues()
         {

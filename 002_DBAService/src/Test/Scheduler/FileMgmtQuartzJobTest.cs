@@ -49,7 +49,7 @@ namespace DBAService.Test.Scheduler
             foreach (string name in filenames)
             {
                 // For testing purposes all of the files are empty
-                if (!File.Exists(name))
+                if (!File.Exists(_filePath + name))
                 {
                     FileStream file = File.Create(_filePath + name);
                     file.Close();
