@@ -172,6 +172,7 @@ namespace DBAGUI.Logic.GUI
 			// passes the selected one instead.
 			var newSessionForm = new NewSessionForm(null);
 			newSessionForm.ShowDialog(this);
+			newSessionForm.Dispose();
 		}
 
 		/// <summary>
@@ -213,6 +214,7 @@ namespace DBAGUI.Logic.GUI
 			{
 				var newSessionForm = new NewSessionForm(selectedSession);
 				newSessionForm.ShowDialog(this);
+				newSessionForm.Dispose();
 			}
 		}
 

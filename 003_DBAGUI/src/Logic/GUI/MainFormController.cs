@@ -174,8 +174,8 @@ namespace DBAGUI.Logic.GUI
 
             try
             {
-                Sessions.Remove(session);
                 SessionDao.DeleteSession(session.ToSessionData());
+                Sessions.Remove(session);
             }
             catch (Exception exception)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using DBACommon.Logic.Helper;
 using DBAGUI.Logic.Model;
@@ -38,9 +39,9 @@ namespace DBAGUI.Logic.GUI
             }
             else
             {
-                // In Edit mode the bindings write straight into the caller's object as the user
-                // types, before Save is pressed.
-                SessionInfo = session;
+                // In Edit mode the bindings write into a copy, so the caller's object keeps its
+                // values until Save stores the edit.
+                SessionInfo = new SessionInfo(session.ToSessionData());
                 _mode = Mode.Edit;
                 // The IP address cannot be changed while editing.
                 ipTextBox.Enabled = false;
@@ -88,6 +89,16 @@ namespace DBAGUI.Logic.GUI
                 // On failure the dialog stays open so the user can correct the input and retry.
                 if (ok)
                 {
+                    if (_mode == Mode.Edit)
+                    {
+                        // The stored copy takes the listed session's place, with its runtime values.
+                        var sessions = ((MainForm) Owner).SessionManager.Sessions;
+                        var listed = sessions.First(item => item.IpAddress == SessionInfo.IpAddress);
+                        SessionInfo.Status = listed.Status;
+                        SessionInfo.LastReceivedCdrTime = listed.LastReceivedCdrTime;
+                        SessionInfo.LastReceivedTrfTime = listed.LastReceivedTrfTime;
+                        sessions[sessions.IndexOf(listed)] = SessionInfo;
+                    }
                     Log.Info("Closing dialog");
                     ((MainForm) Owner).RepaintSessionDataGridView();
                     Close();
@@ -105,6 +116,8 @@ namespace DBAGUI.Logic.GUI
                 // typed.
                 SessionInfo.FtpUsername = UseSFTPCheckBox.Checked ? DbaConstants.DefaultSftpUserName : DbaConstants.DefaultFtpUserName;
                 SessionInfo.FtpPassword = UseSFTPCheckBox.Checked ? SessionInfo.FtpPassword : DbaConstants.DefaultFtpPassword;
+                // SessionInfo raises no change events, so the text boxes are refreshed here.
+                sessionInfoBindingSource.ResetBindings(false);
             }
 
             //set fields if default credentials checked
@@ -146,6 +159,7 @@ namespace DBAGUI.Logic.GUI
                     SessionInfo.FtpPassword = DbaConstants.DefaultFtpPassword;
                 }
             }
+            sessionInfoBindingSource.ResetBindings(false);
         }
 
         private void CancelButtonClick(object sender, EventArgs e)

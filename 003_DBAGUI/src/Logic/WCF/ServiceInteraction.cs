@@ -63,7 +63,7 @@ namespace DBAGUI.Logic.WCF
                 
                 result = true;
             }
-            catch (Exception exception) when (exception is CommunicationException || exception is System.IO.IOException)
+            catch (Exception exception) when (exception is CommunicationException || exception is TimeoutException || exception is System.IO.IOException)
             {
                 Log.ErrorException("Can't get session status: ", exception);
             }
@@ -104,11 +104,11 @@ namespace DBAGUI.Logic.WCF
                     dbaServiceProxy.Open();
                 }
 
-                // The service's own boolean is returned. A communication failure also yields
-                // false, so the two cases look the same to the caller.
+                // The service's own boolean is returned. A communication failure or a timeout also
+                // yields false, so the cases look the same to the caller.
                 result = serviceProxy.StartLiveSession(session.ToSessionData());
             }
-            catch (CommunicationException exception)
+            catch (Exception exception) when (exception is CommunicationException || exception is TimeoutException)
             {
                 Log.Error("Cannot run session: " + exception.Message);
                 result = false;
@@ -151,7 +151,7 @@ namespace DBAGUI.Logic.WCF
                 // communication failure.
                 result = serviceProxy.StopLiveSession(session.ToSessionData());
             }
-            catch (CommunicationException exception)
+            catch (Exception exception) when (exception is CommunicationException || exception is TimeoutException)
             {
                 Log.ErrorException("Cannot stop session: ", exception);
                 result = false;

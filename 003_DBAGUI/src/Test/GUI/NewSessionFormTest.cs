@@ -1,6 +1,7 @@
 using System.Reflection;
 using System.Windows.Forms;
 using DBACommon.Logic.Helper;
+using DBACommon.Logic.Model;
 using DBAGUI.Logic.GUI;
 using DBAGUI.Logic.Model;
 using DBAGUI.Properties;
@@ -77,6 +78,18 @@ namespace DBAGUI.Test.GUI
 
             session.IpAddress = "127.0.0.300";
             Assert.IsFalse(ValidateAll());
+        }
+
+        [Test]
+        public void CancelledEditLeavesTheListedSessionAsItWas()
+        {
+            var listed = new SessionInfo("127.0.0.31", "admin", "secret", "dba", "pw", true, false, false, false, SessionState.Unknown, false, "");
+            _form.Close();
+            _form = new NewSessionForm(listed);
+            _form.Show();
+            Member<Control>("FTPLoginTextBox").Text = "other";
+            Member<Button>("CancelButton").PerformClick();
+            Assert.AreEqual("dba", listed.FtpUsername);
         }
     }
 }
