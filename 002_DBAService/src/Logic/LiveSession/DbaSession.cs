@@ -163,8 +163,16 @@ namespace DBAService.Logic.LiveSession
             {
                 ChangeConnectionState(SessionState.Disconnected);
                 Log.Info("Live session is being closed...");
-                RuntimeDao.SetLastReceivedCdrTime(SessionData.IpAddress, SessionRuntimeData.LastReceivedCdrTime);
-                RuntimeDao.SetLastReceivedTrfTime(SessionData.IpAddress, SessionRuntimeData.LastReceivedTrfTime);
+                // A failed save is logged, as OnSessionEnd does, so the session still ends below.
+                try
+                {
+                    RuntimeDao.SetLastReceivedCdrTime(SessionData.IpAddress, SessionRuntimeData.LastReceivedCdrTime);
+                    RuntimeDao.SetLastReceivedTrfTime(SessionData.IpAddress, SessionRuntimeData.LastReceivedTrfTime);
+                }
+                catch (Exception e)
+                {
+                    Log.ErrorException("Unknown error during last received times save: ", e);
+                }
                 CloseConnections();
                 if (SessionEventListener != null)
                 {

@@ -35,7 +35,9 @@ namespace DBAService.Test.Manager
         [SetUp]
         public void StartService()
         {
-            DaoFactory.GetSessionDao().AddSession(new SessionData(PersistentCallServer, "admin", "secret", "dba", "pw", false, 2, true, "site"));
+            var persistent = new SessionData(PersistentCallServer, "admin", "secret", "dba", "pw", false, 2, true, "site");
+            DaoFactory.GetSessionDao().DeleteSession(persistent);
+            DaoFactory.GetSessionDao().AddSession(persistent);
             File.WriteAllText("in.cdr", CdrLines);
             File.WriteAllText("in.trf", TrfLines);
             StartCallServer();

@@ -72,6 +72,9 @@ namespace DBAGUI.Test.GUI
             Assert.IsTrue(_controller.AddSession(session));
             Assert.AreEqual("lab", DaoFactory.GetSessionDao().GetSessionByIp("127.0.0.21").SiteName);
             CollectionAssert.AreEqual(new[] { "127.0.0.21" }, Addresses(_controller));
+            // The stored row refuses a second session for the same address.
+            Assert.IsFalse(_controller.AddSession(Session("127.0.0.21", "other")));
+            CollectionAssert.AreEqual(new[] { "127.0.0.21" }, Addresses(_controller));
 
             session.SiteName = "lab2";
             session.CollectTraffic = true;

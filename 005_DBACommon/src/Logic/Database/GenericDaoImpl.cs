@@ -44,10 +44,12 @@ namespace DBACommon.Logic.Database
             catch (SQLiteException e)
             {
                 Log.ErrorException("Executing non query failure : ", e);
+                throw;
             }
             catch (System.SystemException e)
             {
                 Log.ErrorException("Unknown exception during executing non query ", e);
+                throw;
             }
             finally
             {

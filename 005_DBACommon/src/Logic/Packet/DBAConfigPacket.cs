@@ -19,6 +19,11 @@ namespace DBACommon.Logic.Packet
             get { return _login; }
             set
             {
+                if (value.Length > DbaConstants.MaxLoginLength)
+                {
+                    throw new DbaException(string.Format("The permissible length ({0}) of the Login exceeded.",
+                                                         DbaConstants.MaxLoginLength));
+                }
                 int i = 0;
                 for (; i < value.Length; i++)
                 {
@@ -37,6 +42,11 @@ namespace DBACommon.Logic.Packet
             get { return _password; }
             set
             {
+                if (value.Length > DbaConstants.MaxPasswordLength)
+                {
+                    throw new DbaException(string.Format("The permissible length ({0}) of the Password exceeded.",
+                                                         DbaConstants.MaxPasswordLength));
+                }
                 int i = 0;
                 for (; i < value.Length; i++)
                 {
