@@ -10,7 +10,8 @@ namespace DBASupport
         {
             BasicSetup();
             string reportName = Logic.ReportHelper.CreateBugReport();
-            Console.Out.WriteLine("Created bug report: {0}", reportName);
+            if (reportName != null)
+                Console.Out.WriteLine("Created bug report: {0}", reportName);
         }
 
         private static void UnhandledExceptionLogger(object sender, UnhandledExceptionEventArgs e)

@@ -18,7 +18,7 @@ namespace DBASupport.Logic
         /// <summary>
         /// Creates a DBA bug report.
         /// </summary>
-        /// <returns>String containing the path to the created report</returns>
+        /// <returns>String containing the path to the created report, or null when it failed</returns>
         public static string CreateBugReport()
         {
             var bugReport = GetReportName();
@@ -38,9 +38,7 @@ namespace DBASupport.Logic
                     var logFiles = Directory.GetFiles(ParentPath, "*.log", SearchOption.TopDirectoryOnly);
                     foreach (string file in logFiles)
                     {
-                        // Without a directory argument the entry keeps the path the file was found
-                        // under.
-                        archive.AddFile(file);
+                        archive.AddFile(file, "files");
                     }
 
                     // Add configuration files
@@ -70,14 +68,15 @@ namespace DBASupport.Logic
             }
             catch (IOException e)
             {
-                // Failures are only printed, so the caller still receives the name even when no
-                // archive was saved.
+                // Failures are printed and no name is returned, since no archive was saved.
                 Console.Out.WriteLine("Bug report failed, data loss may occur. {0}", e.ToString());
+                bugReport = null;
             }
             catch (SystemException e)
             {
                 // This makes debugging easier
                 Console.Out.WriteLine("Unknown exception during report creation. {0}", e);
+                bugReport = null;
             }
 
             return bugReport;
