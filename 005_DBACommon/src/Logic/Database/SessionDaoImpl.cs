@@ -55,7 +55,7 @@ namespace DBACommon.Logic.Database
             sqlStatement.AppendFormat("SELECT * FROM {0} WHERE {1}=@ip;", DatabaseConstants.SessionTableName,
                                       DatabaseConstants.ColumnIp);
             DataTable dataTable = ExecuteQuery(sqlStatement.ToString(),
-                                               new[] { new SQLiteParameter("@ip", (object)ipAddress) });
+                                               new[] { new SQLiteParameter("@ip", ipAddress) });
             if (dataTable.Rows.Count > 0)
             {
                 result = ConvertDataTableToSessionDataList(dataTable)[0];
@@ -80,15 +80,15 @@ namespace DBACommon.Logic.Database
             sqlStatement.Append(");");
             ExecuteNonQuery(sqlStatement.ToString(), new[]
                 {
-                    new SQLiteParameter("@ip", (object)session.IpAddress),
-                    new SQLiteParameter("@login", (object)session.Login),
-                    new SQLiteParameter("@password", (object)session.Password),
-                    new SQLiteParameter("@ftpLogin", (object)session.FtpLogin),
-                    new SQLiteParameter("@ftpPassword", (object)session.FtpPassword),
-                    new SQLiteParameter("@useSftp", (object)(session.IsSftp ? 1 : 0)),
-                    new SQLiteParameter("@dataType", (object)session.DataType),
-                    new SQLiteParameter("@reconnect", (object)(session.Reconnect ? 1 : 0)),
-                    new SQLiteParameter("@siteName", (object)session.SiteName)
+                    new SQLiteParameter("@ip", session.IpAddress),
+                    new SQLiteParameter("@login", session.Login),
+                    new SQLiteParameter("@password", session.Password),
+                    new SQLiteParameter("@ftpLogin", session.FtpLogin),
+                    new SQLiteParameter("@ftpPassword", session.FtpPassword),
+                    new SQLiteParameter("@useSftp", session.IsSftp ? 1 : 0),
+                    new SQLiteParameter("@dataType", session.DataType),
+                    new SQLiteParameter("@reconnect", session.Reconnect ? 1 : 0),
+                    new SQLiteParameter("@siteName", session.SiteName)
                 });
         }
 
@@ -98,7 +98,7 @@ namespace DBACommon.Logic.Database
             var sqlStatement = new StringBuilder();
             sqlStatement.AppendFormat("DELETE FROM {0} WHERE {1}=@ip;", DatabaseConstants.SessionTableName,
                                       DatabaseConstants.ColumnIp);
-            ExecuteNonQuery(sqlStatement.ToString(), new[] { new SQLiteParameter("@ip", (object)session.IpAddress) });
+            ExecuteNonQuery(sqlStatement.ToString(), new[] { new SQLiteParameter("@ip", session.IpAddress) });
         }
 
         public void UpdateSession(SessionData session)
@@ -116,14 +116,14 @@ namespace DBACommon.Logic.Database
             sqlStatement.AppendFormat(" WHERE {0}=@ip;", DatabaseConstants.ColumnIp);
             ExecuteNonQuery(sqlStatement.ToString(), new[]
                 {
-                    new SQLiteParameter("@login", (object)session.Login),
-                    new SQLiteParameter("@password", (object)session.Password),
-                    new SQLiteParameter("@ftpLogin", (object)session.FtpLogin),
-                    new SQLiteParameter("@ftpPassword", (object)session.FtpPassword),
-                    new SQLiteParameter("@useSftp", (object)(session.IsSftp ? 1 : 0)),
-                    new SQLiteParameter("@reconnect", (object)(session.Reconnect ? 1 : 0)),
-                    new SQLiteParameter("@siteName", (object)session.SiteName),
-                    new SQLiteParameter("@ip", (object)session.IpAddress)
+                    new SQLiteParameter("@login", session.Login),
+                    new SQLiteParameter("@password", session.Password),
+                    new SQLiteParameter("@ftpLogin", session.FtpLogin),
+                    new SQLiteParameter("@ftpPassword", session.FtpPassword),
+                    new SQLiteParameter("@useSftp", session.IsSftp ? 1 : 0),
+                    new SQLiteParameter("@reconnect", session.Reconnect ? 1 : 0),
+                    new SQLiteParameter("@siteName", session.SiteName),
+                    new SQLiteParameter("@ip", session.IpAddress)
                 });
         }
     }

@@ -31,17 +31,17 @@ namespace DBACommon.Logic.Helper
             // the bytes on the wire in network order.
             UInt16 type = BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int) packet.Type)),
                                                 StartConvertIndex);
-            packetData.AddRange(BitConverter.GetBytes((UInt16) type));
+            packetData.AddRange(BitConverter.GetBytes(type));
 
             UInt16 dataType =
                 BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int) packet.DataType)),
                                       StartConvertIndex);
-            packetData.AddRange(BitConverter.GetBytes((UInt16) dataType));
+            packetData.AddRange(BitConverter.GetBytes(dataType));
 
             UInt16 dataPort =
                 BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int) packet.DataPort)),
                                       StartConvertIndex);
-            packetData.AddRange(BitConverter.GetBytes((UInt16) dataPort));
+            packetData.AddRange(BitConverter.GetBytes(dataPort));
 
             packetData.AddRange(packet.Login);
             packetData.AddRange(packet.Password);
@@ -60,17 +60,17 @@ namespace DBACommon.Logic.Helper
 
             UInt16 type = BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int) packet.Type)),
                                                 StartConvertIndex);
-            packetData.AddRange(BitConverter.GetBytes((UInt16) type));
+            packetData.AddRange(BitConverter.GetBytes(type));
 
             UInt16 nAddr1 =
                 BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int) packet.NAddr1)),
                                       StartConvertIndex);
-            packetData.AddRange(BitConverter.GetBytes((UInt16) nAddr1));
+            packetData.AddRange(BitConverter.GetBytes(nAddr1));
 
             UInt16 nAddr2 =
                 BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int) packet.NAddr2)),
                                       StartConvertIndex);
-            packetData.AddRange(BitConverter.GetBytes((UInt16) nAddr2));
+            packetData.AddRange(BitConverter.GetBytes(nAddr2));
 
             // The drive letter is a single byte at offset 6, as Deserialize reads it back.
             packetData.Add(packet.DriveLetter);
@@ -79,7 +79,7 @@ namespace DBACommon.Logic.Helper
             UInt16 dataType =
                 BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int)packet.DataType)),
                                       StartConvertIndex);
-            packetData.AddRange(BitConverter.GetBytes((UInt16)dataType));
+            packetData.AddRange(BitConverter.GetBytes(dataType));
 
             return packetData.ToArray();
         }
@@ -94,23 +94,23 @@ namespace DBACommon.Logic.Helper
 
             UInt16 type = BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int) packet.Type)),
                                                 StartConvertIndex);
-            packetData.AddRange(BitConverter.GetBytes((UInt16) type));
+            packetData.AddRange(BitConverter.GetBytes(type));
 
             UInt16 sequenceNumber =
                 BitConverter.ToUInt16(
                     BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int) packet.SequenceNumber)),
                     StartConvertIndex);
-            packetData.AddRange(BitConverter.GetBytes((UInt16) sequenceNumber));
+            packetData.AddRange(BitConverter.GetBytes(sequenceNumber));
 
             UInt16 dataType =
                 BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int) packet.DataType)),
                                       StartConvertIndex);
-            packetData.AddRange(BitConverter.GetBytes((UInt16) dataType));
+            packetData.AddRange(BitConverter.GetBytes(dataType));
 
             UInt16 dataLength =
                 BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int) packet.DataLength)),
                                       StartConvertIndex);
-            packetData.AddRange(BitConverter.GetBytes((UInt16) dataLength));
+            packetData.AddRange(BitConverter.GetBytes(dataLength));
 
             packetData.AddRange(packet.Data);
 
@@ -128,13 +128,13 @@ namespace DBACommon.Logic.Helper
 
             packet.Type = BitConverter.ToUInt16(data, 0);
             packet.Type = BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.NetworkToHostOrder((int) packet.Type)), StartConvertIndex);
-            packet.DataType = BitConverter.ToUInt16(data, 2);
+            packet.DataType = BitConverter.ToUInt16(data, (int) DBAConfigPacket.BytesStartIndexes.dataType);
             packet.DataType = BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.NetworkToHostOrder((int) packet.DataType)), StartConvertIndex);
-            packet.DataPort = BitConverter.ToUInt16(data, 4);
+            packet.DataPort = BitConverter.ToUInt16(data, (int) DBAConfigPacket.BytesStartIndexes.dataPort);
             packet.DataPort = BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.NetworkToHostOrder((int) packet.DataPort)), StartConvertIndex);
-            dataList.CopyTo(6, packet.Login, 0, DbaConstants.MaxLoginLength);
-            dataList.CopyTo(17, packet.Password, 0, DbaConstants.MaxPasswordLength);
-            dataList.CopyTo(33, packet.UncollectedFile, 0, DbaConstants.MaxFileLength);
+            dataList.CopyTo((int) DBAConfigPacket.BytesStartIndexes.login, packet.Login, 0, DbaConstants.MaxLoginLength);
+            dataList.CopyTo((int) DBAConfigPacket.BytesStartIndexes.password, packet.Password, 0, DbaConstants.MaxPasswordLength);
+            dataList.CopyTo((int) DBAConfigPacket.BytesStartIndexes.uncollectedFile, packet.UncollectedFile, 0, DbaConstants.MaxFileLength);
         }
 
         public static void Deserialize(ref DBAConfigAckPacket packet, byte[] data)
@@ -143,13 +143,13 @@ namespace DBACommon.Logic.Helper
 
             packet.Type = BitConverter.ToUInt16(data, 0);
             packet.Type = BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.NetworkToHostOrder((int) packet.Type)), StartConvertIndex);
-            packet.NAddr1 = BitConverter.ToUInt16(data, 2);
+            packet.NAddr1 = BitConverter.ToUInt16(data, (int) DBAConfigAckPacket.BytesStartIndexes.nAddr1);
             packet.NAddr1 = BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.NetworkToHostOrder((int) packet.NAddr1)), StartConvertIndex);
-            packet.NAddr2 = BitConverter.ToUInt16(data, 4);
+            packet.NAddr2 = BitConverter.ToUInt16(data, (int) DBAConfigAckPacket.BytesStartIndexes.nAddr2);
             packet.NAddr2 = BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.NetworkToHostOrder((int) packet.NAddr2)), StartConvertIndex);
-            packet.DriveLetter = data[6];
-            dataList.CopyTo(7, packet.UncollectedFile, 0, DbaConstants.MaxFileLength);
-            packet.DataType = BitConverter.ToUInt16(data, 16);
+            packet.DriveLetter = data[(int) DBAConfigAckPacket.BytesStartIndexes.driveLetter];
+            dataList.CopyTo((int) DBAConfigAckPacket.BytesStartIndexes.uncollectedFile, packet.UncollectedFile, 0, DbaConstants.MaxFileLength);
+            packet.DataType = BitConverter.ToUInt16(data, (int) DBAConfigAckPacket.BytesStartIndexes.dataType);
             packet.DataType = BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.NetworkToHostOrder((int) packet.DataType)), StartConvertIndex);
         }
 
@@ -173,14 +173,14 @@ namespace DBACommon.Logic.Helper
                 return;
             }
 
-            packet.SequenceNumber = BitConverter.ToUInt16(data, 2);
+            packet.SequenceNumber = BitConverter.ToUInt16(data, (int) DBADataPacket.BytesStartIndexes.sequenceNumber);
             packet.SequenceNumber =
                 BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.NetworkToHostOrder((int) packet.SequenceNumber)), StartConvertIndex);
 
-            packet.DataType = BitConverter.ToUInt16(data, 4);
+            packet.DataType = BitConverter.ToUInt16(data, (int) DBADataPacket.BytesStartIndexes.dataType);
             packet.DataType = BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.NetworkToHostOrder((int) packet.DataType)), StartConvertIndex);
 
-            packet.DataLength = BitConverter.ToUInt16(data, 6);
+            packet.DataLength = BitConverter.ToUInt16(data, (int) DBADataPacket.BytesStartIndexes.dataLength);
            
             packet.DataLength = BitConverter.ToUInt16(BitConverter.GetBytes(IPAddress.NetworkToHostOrder((int) packet.DataLength)), StartConvertIndex);
             // A zero or oversized length is replaced by the maximum and then clamped to the bytes
@@ -193,14 +193,14 @@ namespace DBACommon.Logic.Helper
             }
             // The 8 header bytes are subtracted here. Math.Max keeps the result at zero for a
             // truncated header, although reading the header fields above needs at least 8 bytes.
-            int availableLength = Math.Max(data.Length - 8, 0);
+            int availableLength = Math.Max(data.Length - (int) DBADataPacket.BytesStartIndexes.data, 0);
             if (packet.DataLength > availableLength)
             {
                 Log.Warn(String.Format("Packet length {0} exceeds received data length: {1}", packet.DataLength, availableLength));
                 packet.DataLength = (UInt16) availableLength;
             }
             byte[] encodedData = new byte[packet.DataLength];
-            dataList.CopyTo(8, encodedData, 0, packet.DataLength);
+            dataList.CopyTo((int) DBADataPacket.BytesStartIndexes.data, encodedData, 0, packet.DataLength);
             packet.Data = new List<byte>(encodedData);
         }
 
@@ -215,13 +215,11 @@ namespace DBACommon.Logic.Helper
             if (uncollectedFile == null || String.Empty.Equals(uncollectedFile) ||
                 uncollectedFile.Length > DbaConstants.MaxFileLength - 1)
             {
-                byte[] emptyFilename = new byte[DbaConstants.MaxFileLength];
-                encodedUncollectedFile = emptyFilename;
+                encodedUncollectedFile = new byte[DbaConstants.MaxFileLength];
             }
             else
             {
-                byte[] unencodedFileName = new byte[DbaConstants.MaxFileLength];
-                encodedUncollectedFile = unencodedFileName;
+                encodedUncollectedFile = new byte[DbaConstants.MaxFileLength];
 
                 // Non-ASCII characters are turned into '?' by the ASCII encoder, so names do not
                 // round-trip exactly.

@@ -1,4 +1,5 @@
 using System.Text;
+using DBACommon.Logic.Data.Packet;
 using DBACommon.Logic.Exception;
 using DBACommon.Logic.Helper;
 
@@ -19,8 +20,8 @@ namespace DBACommon.Logic.Packet
             get { return _uncollectedFile; }
             set
             {
-                if (value.Length >= (int) DbaConstants.MaxLength.MaxFileLength &&
-                    (value.Length > (int) DbaConstants.MaxLength.MaxFileLength || value[value.Length - 1] != 0))
+                if (value.Length >= DbaConstants.MaxFileLength &&
+                    (value.Length > DbaConstants.MaxFileLength || value[value.Length - 1] != 0))
                 {
                     throw new DbaException("The permissible length(" + DbaConstants.MaxFileLength +
                                            ") of the UncollectedFile exceeded.");
@@ -30,7 +31,7 @@ namespace DBACommon.Logic.Packet
                 {
                     _uncollectedFile[i] = value[i];
                 }
-                for (i = value.Length; i < (int) DbaConstants.MaxLength.MaxFileLength; i++)
+                for (i = value.Length; i < DbaConstants.MaxFileLength; i++)
                 {
                     _uncollectedFile[i] = 0;
                 }
@@ -39,8 +40,8 @@ namespace DBACommon.Logic.Packet
 
         public DBAConfigAckPacket()
         {
-            Type = 5;
-            _uncollectedFile = new byte[(int) DbaConstants.MaxLength.MaxFileLength];
+            Type = (ushort) PacketType.ConfigAck;
+            _uncollectedFile = new byte[DbaConstants.MaxFileLength];
         }
 
         public enum BytesStartIndexes

@@ -1,4 +1,5 @@
 using System.Text;
+using DBACommon.Logic.Data.Packet;
 using DBACommon.Logic.Exception;
 using DBACommon.Logic.Helper;
 
@@ -85,7 +86,7 @@ namespace DBACommon.Logic.Packet
 
         public DBAConfigPacket()
         {
-            Type = 1;
+            Type = (ushort) PacketType.Config;
             _login = new byte[DbaConstants.MaxLoginLength];
             _password = new byte[DbaConstants.MaxPasswordLength];
             _uncollectedFile = new byte[DbaConstants.MaxFileLength];
