@@ -186,13 +186,13 @@ namespace DBACommon.Logic.Configuration
         {
             get
             {
-                string ipAddres = Settings["LocalIpAddress"];
-                if ("0.0.0.0".Equals(ipAddres))
+                string ipAddress = Settings["LocalIpAddress"];
+                if ("0.0.0.0".Equals(ipAddress))
                 {
                     return IPAddress.Any;
                 }
 
-                return IPAddress.Parse(ipAddres);
+                return IPAddress.Parse(ipAddress);
             }
         }
 

@@ -36,13 +36,13 @@ namespace DBACommon.Logic.Helper
             foreach (long eKey in EncryptionKeys)
             {
                 var temp = System.BitConverter.GetBytes(eKey);
-                var trancated = new byte[4];
+                var truncated = new byte[4];
                 for (int i = 0; i < 4; i++)
                 {
-                    trancated[i] = temp[i];
+                    truncated[i] = temp[i];
                 }
 
-                result.AddRange(trancated);
+                result.AddRange(truncated);
             }
             return result.ToArray();
         }

@@ -33,16 +33,16 @@ namespace DBACommon.Logic.Helper
                 {
                     // Only the first two dotted parts of each value are used, and the upper 16
                     // bits of each long are dropped.
-                    var adressPart1Split = part1String.Split('.');
-                    var adressPart2Split = part2String.Split('.');
+                    var addressPart1Split = part1String.Split('.');
+                    var addressPart2Split = part2String.Split('.');
 
                     // First two dot parts of part1 followed by first two dot parts of part2, each pair reversed.
-                    ipAddress = ipAddress = new StringBuilder()
+                    ipAddress = new StringBuilder()
                         .AppendFormat("{0}.{1}.{2}.{3}",
-                                adressPart1Split[1],
-                                adressPart1Split[0],
-                                adressPart2Split[1],
-                                adressPart2Split[0])
+                                addressPart1Split[1],
+                                addressPart1Split[0],
+                                addressPart2Split[1],
+                                addressPart2Split[0])
                         .ToString();
                 }
             }
@@ -68,10 +68,10 @@ namespace DBACommon.Logic.Helper
                 // String.Split throws on null input, and the catch block below turns that into
                 // false.
                 var items = ipAddress.Split('.');
-                IPAddress iPAddress;
+                IPAddress parsedAddress;
                 // IPAddress.TryParse accepts short forms such as "6666" or "192.168", so the part
                 // count check that follows is also needed.
-                if (!IPAddress.TryParse(ipAddress, out iPAddress))
+                if (!IPAddress.TryParse(ipAddress, out parsedAddress))
                 {
                     // Log the information.
                     Log.Debug("IP address validation failed: can't be parsed");
