@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using DBACommon.Logic;
 using DBACommon.Logic.Configuration;
+using DBACommon.Logic.Data.Packet;
 using DBACommon.Logic.Database;
 using DBACommon.Logic.Exception;
 using DBACommon.Logic.Helper;
@@ -298,7 +299,7 @@ namespace DBAService.Logic.LiveSession
         {
             Log.Info(string.Format("CONFIG_ACK received from call server: {0}", packet));
 
-            if (packet.Type != 5)
+            if (packet.Type != (ushort) PacketType.ConfigAck)
             {
                 throw new DbaConnectionException("Wrong reply to CONFIG received " + packet);
             }
@@ -309,8 +310,8 @@ namespace DBAService.Logic.LiveSession
             Int64 nAddress = addr1 | (addr2 << 16);
             if ((nAddress == 0) || (IPAddress.NetworkToHostOrder(nAddress) == 1))
             {
-                if (((packet.DataType != 0) && ((packet.DataType & 2) == 2))
-                    || ((packet.DataType & 1) == 1))
+                if (((packet.DataType != (ushort) DataType.None) && ((packet.DataType & (ushort) DataType.Cdr) == (ushort) DataType.Cdr))
+                    || ((packet.DataType & (ushort) DataType.Trf) == (ushort) DataType.Trf))
                 {
                     RuntimeDao.SetUncollectedFileName(SessionData.IpAddress, SerializationHelper.DeserializeUncollectedFileName(packet.UncollectedFile));
                 }
@@ -361,7 +362,7 @@ namespace DBAService.Logic.LiveSession
         {
             Boolean result = true;
 
-            if (packet.Type != 0)
+            if (packet.Type != (ushort) PacketType.Data)
             {
                 Log.Error(string.Format("Unknown packet received instead of DATA: {0}", packet));
                 result = false;
@@ -382,7 +383,7 @@ namespace DBAService.Logic.LiveSession
 
         private Boolean ProcessPingAck(DBADataPacket packet)
         {
-            return packet.Type == 4;
+            return packet.Type == (ushort) PacketType.PingAck;
         }
 
         /// <summary>
@@ -467,11 +468,11 @@ namespace DBAService.Logic.LiveSession
                             DataWriter.WriteData(SessionData, incomingPacket);
                             switch (incomingPacket.DataType)
                             {
-                                case 2:
+                                case (ushort) DataType.Cdr:
                                     SessionRuntimeData.LastReceivedCdrTime = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                     break;
 
-                                case 1:
+                                case (ushort) DataType.Trf:
                                     SessionRuntimeData.LastReceivedTrfTime = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                     break;
                                 default: break;
@@ -482,7 +483,7 @@ namespace DBAService.Logic.LiveSession
                         }
                         
 
-                        incomingPacket.Type = (UInt16) 3;
+                        incomingPacket.Type = (UInt16) PacketType.DataAck;
                         
                         Byte[] outPacket = SerializationHelper.Serialize(incomingPacket);
 
@@ -505,7 +506,7 @@ namespace DBAService.Logic.LiveSession
             EndPoint csEndpoint = new IPEndPoint(csAddress, DbaConstants.M1ConfigPort);
 
             var pingPacket = new DBADataPacket();
-            pingPacket.Type = (UInt16) 2;
+            pingPacket.Type = (UInt16) PacketType.Ping;
             
             Byte[] outPacket = EncryptionHelper.EncryptDecrypt(SerializationHelper.Serialize(pingPacket));
 
