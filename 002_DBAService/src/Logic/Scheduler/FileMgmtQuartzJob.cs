@@ -117,7 +117,7 @@ namespace DBAService.Logic.Scheduler
         {
             Log.Info("Starting file merge...");
 
-            // 0. Performs 'in-place' files cut-over
+            // Performs 'in-place' files cut-over
             FileManager.FilesCutoverOnMerge();
 
             // Cut-over must run first so restored and current files are in this directory before
@@ -136,13 +136,13 @@ namespace DBAService.Logic.Scheduler
             // Backups are taken before merging, since merging appends to these files in place.
             BackupFile(targetTrf);
 
-            // 3. Merge files for CDR
+            // Merge files for CDR
             if (!MergeFiles(cdrFileList, target))
             {
                 Log.Error("MergeFiles for CDR failed!");
             }
 
-            // 4. Merge files for TRF
+            // Merge files for TRF
             if (!MergeFiles(trfFileList, targetTrf))
             {
                 Log.Error("MergeFiles for TRF failed!");
@@ -215,9 +215,9 @@ namespace DBAService.Logic.Scheduler
         }
 
         ///<summary>
-        /// MergesOneFile intended to be used for merging strFile to existing targetFile based on the specified rules.
+        /// MergesOneFile intended to be used for merging sourceFile to existing targetFile based on the specified rules.
         /// Merge is always toward the "end" of previous collected file
-        /// <param name="strFile">input file</param>
+        /// <param name="sourceFile">input file</param>
         /// <param name="targetFile">output file based on some format and offset</param>
         /// <remarks>
         ///  +--------------+     +--------------+
@@ -245,22 +245,22 @@ namespace DBAService.Logic.Scheduler
         /// The next file to merge, Source4 will be merger to Source2, and so on.
         /// </remarks>
         ///</summary>
-        public static bool MergeOneFile(string strFile, string targetFile)
+        public static bool MergeOneFile(string sourceFile, string targetFile)
         {
-            Log.Info(string.Format("Merging file {0} to file {1}", strFile, targetFile));
+            Log.Info(string.Format("Merging file {0} to file {1}", sourceFile, targetFile));
             bool result = true;
             try
             {
                 string sourceToAppend;
                 // Overlap found: append only the source records not already at the end of the
                 // target. No overlap: append the whole source.
-                if (IsMatchFound(strFile, targetFile, out sourceToAppend))
+                if (IsMatchFound(sourceFile, targetFile, out sourceToAppend))
                 {
                     WriteUnMatchedPartsToTargetFile(targetFile, sourceToAppend);
                 }
                 else
                 {
-                    WriteToTargetFile(strFile, targetFile);
+                    WriteToTargetFile(sourceFile, targetFile);
                 }
             }
             catch (Exception ex)
@@ -270,25 +270,25 @@ namespace DBAService.Logic.Scheduler
             }
 
             // Delete source file always
-            File.Delete(strFile);
+            File.Delete(sourceFile);
 
             return result;
         }
 
-        private static void WriteUnMatchedPartsToTargetFile(string targetFileName, string strSource)
+        private static void WriteUnMatchedPartsToTargetFile(string targetFileName, string unmatchedSource)
         {
             if (String.IsNullOrWhiteSpace(targetFileName))
                 throw new ArgumentException("Value cannot be null or whitespace.", "targetFileName");
 
             // All source records already present in the target, so nothing is appended.
-            if (String.IsNullOrWhiteSpace(strSource))
+            if (String.IsNullOrWhiteSpace(unmatchedSource))
                 return;
 
             // OpenOrCreate plus seek to end appends without truncating existing data.
             using (var targetStream = new FileStream(targetFileName, FileMode.OpenOrCreate))
             {
                 //Clean up last new line
-                byte[] data = FileMgmtUtils.ConvertLineEndings(Encoding.ASCII.GetBytes(strSource));
+                byte[] data = FileMgmtUtils.ConvertLineEndings(Encoding.ASCII.GetBytes(unmatchedSource));
                 targetStream.Seek(0, SeekOrigin.End);
                 targetStream.Write(data, 0, data.Length);
             }
@@ -330,12 +330,12 @@ namespace DBAService.Logic.Scheduler
         /// Method find matching chunk of files content. Caller decides what to do with the results.
         /// <param name="sourceFileName">input file</param>
         /// <param name="targetFileName">output file based on some format and offset</param>
-        /// <param name="strSource">returned unmatched data from sourceFileName file</param>
+        /// <param name="unmatchedSource">returned unmatched data from sourceFileName file</param>
         /// <remarks>This method runs last cycle of intersection check assuming the graph, see "MergeOneFile" method.</remarks>
         ///</summary>
-        public static bool IsMatchFound(string sourceFileName, string targetFileName, out string strSource)
+        public static bool IsMatchFound(string sourceFileName, string targetFileName, out string unmatchedSource)
         {
-            strSource = string.Empty;
+            unmatchedSource = string.Empty;
             bool isMatched = false;
 
             // The window is two packet sizes, the largest overlap expected between the target tail
@@ -364,13 +364,13 @@ namespace DBAService.Logic.Scheduler
                 // bytes at the end of the buffer that become part of the compared string.
                 while (targetStream.Read(data, 0, data.Length) != 0)
                 {
-                    var tData = Encoding.ASCII.GetString(data);
+                    var targetData = Encoding.ASCII.GetString(data);
                     // Walks backwards so RemoveAt does not shift indexes not yet visited.
                     for (int i = sourceFileContent.Count - 1; i >= 0; i--)
                     {
                         // A record counts as present if its trimmed text appears anywhere in the
                         // target window.
-                        if (tData.Contains(sourceFileContent[i].Trim()) || tData.Equals(sourceFileContent[i].Trim()))
+                        if (targetData.Contains(sourceFileContent[i].Trim()) || targetData.Equals(sourceFileContent[i].Trim()))
                         {
                             sourceFileContent.RemoveAt(i);
                             isMatched = true;
@@ -378,12 +378,12 @@ namespace DBAService.Logic.Scheduler
                     }
                 }
 
-                // When nothing matched, strSource stays empty and the caller appends the whole
+                // When nothing matched, unmatchedSource stays empty and the caller appends the whole
                 // file instead.
                 if (isMatched)
                 {
                     foreach (var sourceRecord in sourceFileContent)
-                        strSource = strSource + sourceRecord;
+                        unmatchedSource = unmatchedSource + sourceRecord;
                 }
 
                 return isMatched;
@@ -415,10 +415,10 @@ namespace DBAService.Logic.Scheduler
             {
                 while (streamReader.Peek() >= 0)
                 {
-                    string str = streamReader.ReadLine();
+                    string line = streamReader.ReadLine();
                     // An empty line ends a record; consecutive empty lines produce no empty
                     // records.
-                    if (string.IsNullOrEmpty(str))
+                    if (string.IsNullOrEmpty(line))
                     {
                         if (string.IsNullOrWhiteSpace(builder))
                             continue;
@@ -429,7 +429,7 @@ namespace DBAService.Logic.Scheduler
 
                     // An empty line that closes a record is also prepended to the next record as
                     // "\r\n".
-                    builder = builder + str + "\r\n";
+                    builder = builder + line + "\r\n";
                 }
             }
 
