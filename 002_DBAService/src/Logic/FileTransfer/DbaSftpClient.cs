@@ -46,15 +46,14 @@ namespace DBAService.Logic.FileTransfer
         /// </summary>
         public int GetCdrAndTrfFiles()
         {
-            string DefaultSrcFilesPath = DbaConstants.CallServerDataPath;
             string dstFilesPath = FilePathHelper.GetRestoredFilesPath(IpAddress, true);
 
-            int files = 0;
+            int transferCount = 0;
 
             if (_sftpClient == null || !_sftpClient.IsConnected)
             {
-                Log.Info(files + " files transferred for session " + IpAddress);
-                return files;
+                Log.Info(transferCount + " files transferred for session " + IpAddress);
+                return transferCount;
             }
             
             String workingDirectory = _sftpClient.WorkingDirectory;
@@ -62,21 +61,21 @@ namespace DBAService.Logic.FileTransfer
             // A working directory already inside the data path is listed in place; otherwise it
             // changes into the data path first, so the relative file names used below resolve
             // there.
-            if (!workingDirectory.Contains(DefaultSrcFilesPath))
+            if (!workingDirectory.Contains(DbaConstants.CallServerDataPath))
             {
                 // Change to the call server data directory if it exists
-                if (_sftpClient.Exists(DefaultSrcFilesPath))
+                if (_sftpClient.Exists(DbaConstants.CallServerDataPath))
                 {
-                    Log.Info(string.Format("Changing directory to '{0}' from '{1}'", DefaultSrcFilesPath, workingDirectory));
-                    _sftpClient.ChangeDirectory(DefaultSrcFilesPath);
+                    Log.Info(string.Format("Changing directory to '{0}' from '{1}'", DbaConstants.CallServerDataPath, workingDirectory));
+                    _sftpClient.ChangeDirectory(DbaConstants.CallServerDataPath);
                     directoryFiles = _sftpClient.ListDirectory(".");
                 }
                 else
                 {
                     Log.Warn(string.Format("Directory {0} doesn't exist for account {1}. Please check configuration settings refer to \"Configuration guide\"",
-                        DefaultSrcFilesPath, FtpLogin));
-                    Log.Info(files + " files transferred for session " + IpAddress);
-                    return files;
+                        DbaConstants.CallServerDataPath, FtpLogin));
+                    Log.Info(transferCount + " files transferred for session " + IpAddress);
+                    return transferCount;
                 }
             }
             else
@@ -157,11 +156,11 @@ namespace DBAService.Logic.FileTransfer
                     }
 
                     // Increment transferred files counter
-                    files++;
+                    transferCount++;
                 }
             }
-            Log.Info(files + " files transferred for session " + IpAddress);
-            return files;
+            Log.Info(transferCount + " files transferred for session " + IpAddress);
+            return transferCount;
         }
 
         private static bool IsPlainFileName(string fileName)

@@ -52,7 +52,7 @@ namespace DBAService.Logic.FileTransfer
         {
             Log.Info(String.Format("Starting {0} session to {1}", (SessionData.IsSftp == true)?"SFTP":"FTP",  SessionData.IpAddress));
             _ftpClient = (SessionData.IsSftp)? (IDbaFtpClient) new DbaSftpClient(SessionData.IpAddress, SessionData.FtpLogin, SessionData.FtpPassword) :  
-                         (IDbaFtpClient) new DbaFtpClient(SessionData.IpAddress, SessionData.FtpLogin, SessionData.FtpPassword);
+                         new DbaFtpClient(SessionData.IpAddress, SessionData.FtpLogin, SessionData.FtpPassword);
 
             _fileTransferThread = new Thread(FileTransferTask);            
             _fileTransferThread.IsBackground = true;

@@ -25,8 +25,7 @@ namespace DBAService.Logic.Install
             serviceInstaller.Description = DbaConstants.DbaServiceDescription;
             serviceInstaller.DisplayName = DbaConstants.DbaServiceName;
             serviceInstaller.ServiceName = DbaConstants.DbaServiceName;
-            var controller = new string[1] {"Netman"};
-            serviceInstaller.ServicesDependedOn = controller;
+            serviceInstaller.ServicesDependedOn = new[] {"Netman"};
             serviceInstaller.DelayedAutoStart = true;
 
             Installers.Add(processInstaller);

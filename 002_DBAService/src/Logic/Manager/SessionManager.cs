@@ -76,8 +76,8 @@ namespace DBAService.Logic.Manager
                     new DateTimeOffset(DateTime.UtcNow.AddSeconds(DbaConfiguration.Instance.SessionGuardJobRunningPeriodSec)),
                     null, SimpleTriggerImpl.RepeatIndefinitely,
                     TimeSpan.FromSeconds(DbaConfiguration.Instance.SessionGuardJobRunningPeriodSec));
-                DateTimeOffset ft = Scheduler.ScheduleJob(job, trigger).GetAwaiter().GetResult();
-                Log.Info(String.Format("Scheduled session guard job, next run {0} (UTC)", ft));
+                DateTimeOffset nextRun = Scheduler.ScheduleJob(job, trigger).GetAwaiter().GetResult();
+                Log.Info(String.Format("Scheduled session guard job, next run {0} (UTC)", nextRun));
             }
         }
 
@@ -535,9 +535,9 @@ namespace DBAService.Logic.Manager
                                                         null, SimpleTriggerImpl.RepeatIndefinitely,
                                                         TimeSpan.FromSeconds(
                     DbaConfiguration.Instance.FileManagementJobRunningPeriodSec));
-            DateTimeOffset ft = Scheduler.ScheduleJob(job, trigger).GetAwaiter().GetResult();
+            DateTimeOffset nextRun = Scheduler.ScheduleJob(job, trigger).GetAwaiter().GetResult();
             Log.Info(String.Format("Scheduled File management job for session {0}, next run {1} (UTC)",
-                    sessionData.IpAddress, ft));
+                    sessionData.IpAddress, nextRun));
         }
 
         public void DeleteSchedulerJob(SessionData sessionData)
