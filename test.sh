@@ -14,8 +14,8 @@ if [ ${#need[@]} -gt 0 ]; then
     DEBIAN_FRONTEND=noninteractive apt-get install -y -q "${need[@]}"
 fi
 
-projects=(DBACommon/DBACommon.csproj 002_DBAService/DBAService.csproj 004_DbaCli/DbaCli.csproj
-          001_DBASupport/DBASupport.csproj DBACommon/test/DBACommon.Tests.csproj 002_DBAService/test/DBAService.Tests.csproj
+projects=(DBACommon/DBACommon.csproj DBAService/DBAService.csproj 004_DbaCli/DbaCli.csproj
+          001_DBASupport/DBASupport.csproj DBACommon/test/DBACommon.Tests.csproj DBAService/test/DBAService.Tests.csproj
           stubs/CallServer/CallServer.csproj 004_DbaCli/test/DbaCli.Tests.csproj 001_DBASupport/test/DBASupport.Tests.csproj
           003_DBAGUI/DBAGUI.csproj 003_DBAGUI/test/DBAGUI.Tests.csproj)
 for p in "${projects[@]}"; do dotnet build -nologo -v q "$p"; done
@@ -30,7 +30,7 @@ trap 'kill $xvfb 2>/dev/null || true' EXIT
 export DISPLAY=:97
 
 status=0 run=0 failed=0
-for t in DBACommon/test/bin/DBACommon.Tests.dll 002_DBAService/test/bin/DBAService.Tests.dll \
+for t in DBACommon/test/bin/DBACommon.Tests.dll DBAService/test/bin/DBAService.Tests.dll \
          004_DbaCli/test/bin/DbaCli.Tests.dll 001_DBASupport/test/bin/DBASupport.Tests.dll 003_DBAGUI/test/bin/DBAGUI.Tests.dll; do
     out=$(cd "$(dirname "$t")" && nunit-console -nologo "$(basename "$t")" 2>&1) || status=1
     echo "$out"
