@@ -93,8 +93,7 @@ namespace DBAGUI.Logic.GUI
 
                 foreach (var sessionData in list)
                 {
-                    var tmp = new SessionInfo(sessionData); //convert SessionData to SessionInfo
-                    Sessions.Add(tmp);
+                    Sessions.Add(new SessionInfo(sessionData)); //convert SessionData to SessionInfo
                 }
             }
             catch (Exception exception)

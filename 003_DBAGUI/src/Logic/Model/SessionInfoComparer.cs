@@ -41,20 +41,14 @@ namespace DBAGUI.Logic.Model
 			switch (nameColumn)
 			{
 				case "IpAddress":
-					string ipAddressX = x.IpAddress;
-					string ipAdressY = y.IpAddress;
-					returnValue = string.CompareOrdinal(ipAddressX, ipAdressY);
+					returnValue = string.CompareOrdinal(x.IpAddress, y.IpAddress);
 					break;
 				case "SiteName":
-					string siteNameX = x.SiteName;
-					string siteNameY = y.SiteName;
-					returnValue = string.CompareOrdinal(siteNameX, siteNameY);
+					returnValue = string.CompareOrdinal(x.SiteName, y.SiteName);
 					break;
 				case "Status":
-					var statusX = x.Status;
-					var statusY = y.Status;
 					// Status uses its own CompareTo, so x.Status must not be null.
-					returnValue = statusX.CompareTo(statusY);
+					returnValue = x.Status.CompareTo(y.Status);
 					break;
 				default:
 					// Only these three column names can be sorted; any other name throws here, on
