@@ -1,4 +1,5 @@
 using System.Text;
+using DBACommon.Logic.Data.Packet;
 using DBACommon.Logic.Helper;
 using DBACommon.Logic.Model;
 
@@ -74,8 +75,8 @@ namespace DBAGUI.Logic.Model
             FtpPassword = (string) sessionData.FtpPassword.Clone();
             // DataType bit value 2 means CDR and bit value 1 means traffic. For example, 3 sets
             // both, 2 is CDR only and 0 is neither.
-            CollectCdr = (2 & sessionData.DataType) == 2;
-            CollectTraffic = (1 & sessionData.DataType) == 1;
+            CollectCdr = ((ushort) DataType.Cdr & sessionData.DataType) == (ushort) DataType.Cdr;
+            CollectTraffic = ((ushort) DataType.Trf & sessionData.DataType) == (ushort) DataType.Trf;
 
             // Not stored. It is derived from whether the FTP login equals one of the default user
             // names, so it is recomputed on every load.
@@ -209,28 +210,28 @@ namespace DBAGUI.Logic.Model
         /// </summary>
         public override string ToString()
         {
-            var stringBuidler = new StringBuilder();
+            var stringBuilder = new StringBuilder();
 
-            stringBuidler.AppendFormat("IP: {0}", IpAddress);
-            stringBuidler.AppendFormat("; Login: {0}", Login);
-            stringBuidler.AppendFormat("; FTP login: {0}", FtpUsername);
-            stringBuidler.AppendFormat("; Use default credentials: {0}", UseDefaultCredentials);
-            stringBuidler.AppendFormat("; Collect CDR: {0}", CollectCdr);
-            stringBuidler.AppendFormat("; Collect traffic: {0}", CollectTraffic);
-            stringBuidler.AppendFormat("; Use SFTP: {0}", UseSftp);
-            stringBuidler.AppendFormat("; Last Received CDR Time: {0}", LastReceivedCdrTime);
-            stringBuidler.AppendFormat("; Last Received TRF Time: {0}", LastReceivedTrfTime);
-            stringBuidler.AppendFormat("; Site Name: {0}", SiteName);
+            stringBuilder.AppendFormat("IP: {0}", IpAddress);
+            stringBuilder.AppendFormat("; Login: {0}", Login);
+            stringBuilder.AppendFormat("; FTP login: {0}", FtpUsername);
+            stringBuilder.AppendFormat("; Use default credentials: {0}", UseDefaultCredentials);
+            stringBuilder.AppendFormat("; Collect CDR: {0}", CollectCdr);
+            stringBuilder.AppendFormat("; Collect traffic: {0}", CollectTraffic);
+            stringBuilder.AppendFormat("; Use SFTP: {0}", UseSftp);
+            stringBuilder.AppendFormat("; Last Received CDR Time: {0}", LastReceivedCdrTime);
+            stringBuilder.AppendFormat("; Last Received TRF Time: {0}", LastReceivedTrfTime);
+            stringBuilder.AppendFormat("; Site Name: {0}", SiteName);
 
-            return stringBuidler.ToString();
+            return stringBuilder.ToString();
         }
 
         public SessionData ToSessionData()
         {
             // Inverse of the DataType decoding. CDR and traffic both set gives 2 | 1 = 3. Status
             // and the last-received times are not carried over.
-            ushort cdr = (ushort) (CollectCdr ? 2 : 0);
-            ushort traffic = (ushort) (CollectTraffic ? 1 : 0);
+            ushort cdr = (ushort) (CollectCdr ? DataType.Cdr : DataType.None);
+            ushort traffic = (ushort) (CollectTraffic ? DataType.Trf : DataType.None);
             var dataType = (ushort) (cdr | traffic);
 
             var sessionData = new SessionData(
