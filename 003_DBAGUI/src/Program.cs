@@ -111,8 +111,8 @@ namespace DBAGUI
             Environment.CurrentDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             AppDomain.CurrentDomain.UnhandledException += UnhandledExceptionLogger;
-            FileVersionInfo myFileVersionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
-            Log.Info(String.Format("Product version: {0}", myFileVersionInfo.ProductVersion));
+            FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
+            Log.Info(String.Format("Product version: {0}", versionInfo.ProductVersion));
         }
     }
 }

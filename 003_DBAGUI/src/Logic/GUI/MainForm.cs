@@ -268,7 +268,7 @@ namespace DBAGUI.Logic.GUI
 			Log.Info("Request update from service...");
 			// Only one background operation runs at a time. A refresh requested while the worker
 			// is busy is dropped, not queued.
-			if (this.wcfBackgroudWorker.IsBusy)
+			if (this.wcfBackgroundWorker.IsBusy)
 			{
 				return;
 			}
@@ -277,7 +277,7 @@ namespace DBAGUI.Logic.GUI
 			this.jobStatusLabel.Text = "Updating sessions list...";
 			this.jobStatusLabel.Visible = true;
 			Log.Info("Starting background worker...");
-			this.wcfBackgroudWorker.RunWorkerAsync(bgwArgument);
+			this.wcfBackgroundWorker.RunWorkerAsync(bgwArgument);
 		}
 
 		/// <summary>
@@ -291,7 +291,7 @@ namespace DBAGUI.Logic.GUI
 			SessionInfo selectedSession = this.GetSelectedSession();
 
 			// Start and stop are silently ignored while another background operation is running.
-			if (selectedSession == null || this.wcfBackgroudWorker.IsBusy)
+			if (selectedSession == null || this.wcfBackgroundWorker.IsBusy)
 			{
 				return;
 			}
@@ -302,7 +302,7 @@ namespace DBAGUI.Logic.GUI
 			this.jobStatusLabel.Text = "Starting session...";
 			this.jobStatusLabel.Visible = true;
 			Log.Info("Starting background worker...");
-			this.wcfBackgroudWorker.RunWorkerAsync(bgwArgument);
+			this.wcfBackgroundWorker.RunWorkerAsync(bgwArgument);
 		}
 
 		/// <summary>
@@ -315,7 +315,7 @@ namespace DBAGUI.Logic.GUI
 			Log.Info("Stop button pressed");
 			SessionInfo selectedSession = this.GetSelectedSession();
 
-			if (selectedSession == null || this.wcfBackgroudWorker.IsBusy)
+			if (selectedSession == null || this.wcfBackgroundWorker.IsBusy)
 			{
 				return;
 			}
@@ -326,7 +326,7 @@ namespace DBAGUI.Logic.GUI
 			this.jobStatusLabel.Text = "Stopping session...";
 			this.jobStatusLabel.Visible = true;
 			Log.Info("Starting background worker...");
-			this.wcfBackgroudWorker.RunWorkerAsync(bgwArgument);
+			this.wcfBackgroundWorker.RunWorkerAsync(bgwArgument);
 		}
 		#endregion
 
@@ -346,15 +346,15 @@ namespace DBAGUI.Logic.GUI
 		/// </summary>
 		private void ChangeStateOfButtons()
 		{
-			SessionInfo selecteSession = this.GetSelectedSession();
-			if (selecteSession == null)
+			SessionInfo selectedSession = this.GetSelectedSession();
+			if (selectedSession == null)
 			{
 				this.StartSessionToolStripButton.Enabled = false;
 				this.DeleteSessionToolStripButton.Enabled = false;
 				this.EditSessionToolStripButton.Enabled = false;
 				this.StopSessionToolStripButton.Enabled = false;
 			}
-			else if (selecteSession.Status == SessionState.Connected)
+			else if (selectedSession.Status == SessionState.Connected)
 			{
 				this.StartSessionToolStripButton.Enabled = false;
 				this.DeleteSessionToolStripButton.Enabled = false;
@@ -398,7 +398,7 @@ namespace DBAGUI.Logic.GUI
 		/// </summary>
 		/// <param name="sender"> Background worker. </param>
 		/// <param name="e">Event arguments.</param>
-		private void WcfBackgroudWorkerDoWork(object sender, DoWorkEventArgs e)
+		private void WcfBackgroundWorkerDoWork(object sender, DoWorkEventArgs e)
 		{
 			var argument = e.Argument as BackgroundWorkerArgument;
 
@@ -411,7 +411,7 @@ namespace DBAGUI.Logic.GUI
 			{
 				case BackgroundWorkerAction.StartSession:
 					// DoWork runs on a worker thread. Controls must not be touched here; UI
-					// changes belong in WcfBackgroudWorkerRunWorkerCompleted.
+					// changes belong in WcfBackgroundWorkerRunWorkerCompleted.
 					e.Result = this.SessionManager.RunSession(argument.SessionInfo);
 					break;
 
@@ -430,7 +430,7 @@ namespace DBAGUI.Logic.GUI
 		/// </summary>
 		/// <param name="sender"> Background worker. </param>
 		/// <param name="e">Event arguments.</param>
-		private void WcfBackgroudWorkerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+		private void WcfBackgroundWorkerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			this.jobStatusLabel.Visible = false;
 			var result = (BackgroundWorkerResult) e.Result;

@@ -41,7 +41,7 @@ namespace DBAGUI.Logic.GUI
 		/// <summary>
 		/// Background worker doing work in separate thread.
 		/// </summary>
-		private BackgroundWorker wcfBackgroudWorker;
+		private BackgroundWorker wcfBackgroundWorker;
 
 		/// <summary>
 		/// Button for querying new connection.
@@ -151,7 +151,7 @@ namespace DBAGUI.Logic.GUI
 			this.toolStripSeparator2 = new ToolStripSeparator();
 			this.HideToTrayToolStripButton = new ToolStripButton();
 			this.MainToolStrip = new ToolStrip();
-			this.wcfBackgroudWorker = new System.ComponentModel.BackgroundWorker();
+			this.wcfBackgroundWorker = new System.ComponentModel.BackgroundWorker();
 			this.serviceController = new System.ServiceProcess.ServiceController();
 			((ISupportInitialize)(this.SessionsDataGridView)).BeginInit();
 			this.MainStatusStrip.SuspendLayout();
@@ -364,10 +364,10 @@ namespace DBAGUI.Logic.GUI
 			this.MainToolStrip.TabIndex = 2;
 			this.MainToolStrip.Text = "toolStrip1";
 			// 
-			// wcfBackgroudWorker
+			// wcfBackgroundWorker
 			// 
-			this.wcfBackgroudWorker.DoWork += new DoWorkEventHandler(this.WcfBackgroudWorkerDoWork);
-			this.wcfBackgroudWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.WcfBackgroudWorkerRunWorkerCompleted);
+			this.wcfBackgroundWorker.DoWork += new DoWorkEventHandler(this.WcfBackgroundWorkerDoWork);
+			this.wcfBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.WcfBackgroundWorkerRunWorkerCompleted);
 			// 
 			// MainForm
 			// 
