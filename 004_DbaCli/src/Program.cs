@@ -25,7 +25,7 @@ namespace DbaCli
             {
                 Log.Debug("Help page called");
                 Console.Out.WriteLine(Properties.Resources.Help_text);
-                return 0;
+                return (int)Logic.ExitCode.Success;
             }
 
             var options = Parser.GetOptions(args);
@@ -33,7 +33,7 @@ namespace DbaCli
             if (options.Error)
             {
                 Console.Out.WriteLine("Cannot parse line command: {0}", options.ErrorText);
-                return 1;
+                return (int)Logic.ExitCode.Error;
             }
 
             // The cast relies on ExitCode values matching process exit codes: 0 success, 1 error.
@@ -124,8 +124,8 @@ namespace DbaCli
             Environment.CurrentDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             AppDomain.CurrentDomain.UnhandledException += UnhandledExceptionLogger;
 
-            var fvi = System.Diagnostics.FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
-            Log.Info($"Product version: {fvi.ProductVersion}");
+            var versionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
+            Log.Info($"Product version: {versionInfo.ProductVersion}");
         }
     }
 }

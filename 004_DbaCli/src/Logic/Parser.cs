@@ -22,11 +22,11 @@ namespace DbaCli.Logic
 
             Log.Debug("Parsing CLI arguments into options. Arguments: " + argsForLog);
 
-            var resultPrameters = args.Select(DefineParameter).ToList();
+            var resultParameters = args.Select(DefineParameter).ToList();
 
-            var resultOptions = ConvertParameterListToOption(resultPrameters);
+            var resultOptions = ConvertParameterListToOption(resultParameters);
 
-            RepleceUserAndPasswordByDefault(resultOptions);
+            ReplaceUserAndPasswordByDefault(resultOptions);
 
             return resultOptions;
         }
@@ -47,7 +47,7 @@ namespace DbaCli.Logic
         /// <summary>
         /// If username or password were not defined, default user will be used
         /// </summary>
-        private static void RepleceUserAndPasswordByDefault(Options options)
+        private static void ReplaceUserAndPasswordByDefault(Options options)
         {
             // Empty and null are both treated as missing; SFTP sessions get a different default
             // user than plain FTP.
@@ -73,8 +73,7 @@ namespace DbaCli.Logic
                     ErrorText = validationError
                 };
 
-            var result = ConvertCheckedParametersToOptions(parameters);
-            return result;
+            return ConvertCheckedParametersToOptions(parameters);
         }
 
         private static Options ConvertCheckedParametersToOptions(IEnumerable<Parameter> parameters)

@@ -15,15 +15,15 @@ namespace DbaCli.Logic
             // and padding such as "+1" or " 1".
             if (!data.Contains(".")) return false;
 
-            string[] splittedIp = data.Split('.');
+            string[] ipParts = data.Split('.');
 
-            if (splittedIp.Length != 4) return false;
+            if (ipParts.Length != 4) return false;
 
             try
             {
                 for (var i = 0; i < 4; i++)
                 {
-                    var n = int.Parse(splittedIp[i]);
+                    var n = int.Parse(ipParts[i]);
                     if (n < 0 || n > 255)
                         return false;
                 }
