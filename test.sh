@@ -15,8 +15,8 @@ if [ ${#need[@]} -gt 0 ]; then
 fi
 
 projects=(DBACommon/DBACommon.csproj DBAService/DBAService.csproj DbaCli/DbaCli.csproj
-          001_DBASupport/DBASupport.csproj DBACommon/test/DBACommon.Tests.csproj DBAService/test/DBAService.Tests.csproj
-          stubs/CallServer/CallServer.csproj DbaCli/test/DbaCli.Tests.csproj 001_DBASupport/test/DBASupport.Tests.csproj
+          DBASupport/DBASupport.csproj DBACommon/test/DBACommon.Tests.csproj DBAService/test/DBAService.Tests.csproj
+          stubs/CallServer/CallServer.csproj DbaCli/test/DbaCli.Tests.csproj DBASupport/test/DBASupport.Tests.csproj
           DBAGUI/DBAGUI.csproj DBAGUI/test/DBAGUI.Tests.csproj)
 for p in "${projects[@]}"; do dotnet build -nologo -v q "$p"; done
 
@@ -31,7 +31,7 @@ export DISPLAY=:97
 
 status=0 run=0 failed=0
 for t in DBACommon/test/bin/DBACommon.Tests.dll DBAService/test/bin/DBAService.Tests.dll \
-         DbaCli/test/bin/DbaCli.Tests.dll 001_DBASupport/test/bin/DBASupport.Tests.dll DBAGUI/test/bin/DBAGUI.Tests.dll; do
+         DbaCli/test/bin/DbaCli.Tests.dll DBASupport/test/bin/DBASupport.Tests.dll DBAGUI/test/bin/DBAGUI.Tests.dll; do
     out=$(cd "$(dirname "$t")" && nunit-console -nologo "$(basename "$t")" 2>&1) || status=1
     echo "$out"
     line=$(echo "$out" | grep -E '^Tests run:' || echo "Tests run: 0, Errors: 1, Failures: 0")
