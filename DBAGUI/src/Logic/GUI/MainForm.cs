@@ -226,7 +226,7 @@ namespace DBAGUI.Logic.GUI
 		private void HideToTrayToolStripButtonClick(object sender, EventArgs e)
 		{
 			Log.Debug("Hide button pressed");
-			// The tray icon is visible only while the window is hidden. NotifyIcon1DoubleClick
+			// The tray icon is visible only while the window is hidden. DBANotifyIconDoubleClick
 			// reverses both steps.
 			this.DBANotifyIcon.Visible = true;
 			this.Hide();
@@ -237,7 +237,7 @@ namespace DBAGUI.Logic.GUI
 		/// </summary>
 		/// <param name="sender">Source of event.</param>
 		/// <param name="e">Event arguments.</param>
-		private void NotifyIcon1DoubleClick(object sender, EventArgs e)
+		private void DBANotifyIconDoubleClick(object sender, EventArgs e)
 		{
 			Log.Debug("Restore application from tray");
 			this.DBANotifyIcon.Visible = false;

@@ -199,7 +199,7 @@ namespace DBAGUI.Logic.GUI
 			// 
 			this.DBANotifyIcon.Icon = ((Icon)(resources.GetObject("DBANotifyIcon.Icon")));
 			this.DBANotifyIcon.Text = "Data Buffering & Access";
-			this.DBANotifyIcon.DoubleClick += new EventHandler(this.NotifyIcon1DoubleClick);
+			this.DBANotifyIcon.DoubleClick += new EventHandler(this.DBANotifyIconDoubleClick);
 			// 
 			// MainStatusStrip
 			// 
